@@ -1,0 +1,26 @@
+using HarmonyLib;
+using JetBrains.Annotations;
+using UnityEngine;
+
+namespace ServerSync;
+
+// Synced struct type compatible with ZPackage.First/Read/Write
+[PublicAPI]
+internal sealed class CustomSyncedValue<T> : CustomSyncedValueBase
+{
+	public T Value { get => (T)BoxedValue; set => BoxedValue = value; }
+	public CustomSyncedValue(ConfigSync configSync, string identifier, T value = default, int priority = 0) : base(configSync, identifier, typeof(T), priority) => Value = value;
+	public void AssignLocalValue(T value)
+	{
+		// Only when the local side owns the value is it applied directly. Otherwise it is kept as
+		// LocalBaseValue and the current value stays in place.
+		if (localIsOwner)
+		{
+			Value = value;
+		}
+		else
+		{
+			LocalBaseValue = value;
+		}
+	}
+}
