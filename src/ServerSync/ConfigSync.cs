@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Security.Cryptography;
 using BepInEx;
 using BepInEx.Configuration;
@@ -42,6 +45,41 @@ internal class SyncedConfigEntry<T> : OwnConfigEntryBase
 	/// Reads and writes go directly to the wrapped BepInEx entry.
 	/// </summary>
 	public T Value { get => SourceConfig.Value; set => SourceConfig.Value = value; }
+}
+
+[PublicAPI]
+internal class ConfigSync
+{
+	public readonly string Name;
+	private readonly List<OwnConfigEntryBase> allConfigs = new();
+	internal readonly List<CustomSyncedValueBase> allCustomValues = new();
+
+	public ConfigSync(string name) => Name = name;
+
+	public IEnumerable<OwnConfigEntryBase> AllConfigs => allConfigs;
+
+	public SyncedConfigEntry<T> AddConfigEntry<T>(ConfigEntry<T> configEntry)
+	{
+		if (allConfigs.FirstOrDefault(c => c.BaseConfig == configEntry) is SyncedConfigEntry<T> existing)
+		{
+			return existing;
+		}
+
+		SyncedConfigEntry<T> syncedEntry = new(configEntry);
+		allConfigs.Add(syncedEntry);
+		return syncedEntry;
+	}
+
+	internal void AddCustomValue(CustomSyncedValueBase customValue)
+	{
+		if (allCustomValues.Any(v => v.Identifier == customValue.Identifier))
+		{
+			throw new InvalidOperationException($"Duplicate custom synced value identifier {customValue.Identifier}");
+		}
+
+		allCustomValues.Add(customValue);
+		allCustomValues.Sort((a, b) => b.Priority.CompareTo(a.Priority));
+	}
 }
 
 internal class ConfigurationManagerAttributes

@@ -1,0 +1,79 @@
+// The host's session: starts the plug-in as BepInEx does and runs the typed commands.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using BepInEx;
+using HarmonyLib;
+using UnityEngine;
+
+namespace WelveNor.Host
+{
+    public class Session
+    {
+        private readonly TextWriter _out;
+        private readonly Dictionary<string, (string Usage, Action<string[]> Run)> _verbs = new();
+
+        public WelveNorPlugin Plugin { get; private set; } = null!;
+        public string ConfigFile => Plugin.Config.ConfigFilePath;
+
+        public Session(TextWriter output)
+        {
+            _out = output;
+            Verb("help", "help", _ => { foreach (var v in _verbs.Values) _out.WriteLine("  " + v.Usage); });
+            Verb("set", "set <section> <key> <value>   (quote names with spaces)", a =>
+            {
+                Plugin.Config[a[1], a[2]].SetSerializedValue(string.Join(" ", a.Skip(3)));
+                _out.WriteLine($"[{a[1]}] {a[2]} = {Plugin.Config[a[1], a[2]].GetSerializedValue()}");
+            });
+            Verb("get", "get <section> <key>", a => _out.WriteLine($"[{a[1]}] {a[2]} = {Plugin.Config[a[1], a[2]].GetSerializedValue()}"));
+            Verb("frames", "frames <n>   (runs n frames of 0.1 s)", a => Frames.Run(int.Parse(a[1]), 0.1f));
+        }
+
+        private void Verb(string name, string usage, Action<string[]> run) => _verbs[name] = (usage, run);
+
+        /// <summary>Starts the plug-in as the mod loader does: a GameObject with the plug-in added to it.</summary>
+        public void Start(string configPath)
+        {
+            new Harmony(WelveNorPlugin.GUID).UnpatchAll(WelveNorPlugin.GUID);
+            Frames.Reset();
+            Paths.ConfigPath = configPath;
+            Directory.CreateDirectory(configPath);
+            var loader = new GameObject("BepInEx_Manager");
+            Plugin = loader.AddComponent<WelveNorPlugin>();
+        }
+
+        /// <summary>Runs one typed command line; an unknown verb or a failure is reported, not thrown.</summary>
+        public void Execute(string line)
+        {
+            string[] words = Split(line);
+            if (words.Length == 0) return;
+            if (!_verbs.TryGetValue(words[0], out var verb))
+            {
+                _out.WriteLine($"Unknown command '{words[0]}'. Type 'help'.");
+                return;
+            }
+            try { verb.Run(words); }
+            catch (Exception e) when (e is IndexOutOfRangeException or KeyNotFoundException or FormatException)
+            {
+                _out.WriteLine("Usage: " + verb.Usage);
+            }
+        }
+
+        private static string[] Split(string line)
+        {
+            var words = new List<string>();
+            var word = new StringBuilder();
+            bool quoted = false, any = false;
+            foreach (char c in line)
+            {
+                if (c == '"') { quoted = !quoted; any = true; }
+                else if (char.IsWhiteSpace(c) && !quoted) { if (any) words.Add(word.ToString()); word.Clear(); any = false; }
+                else { word.Append(c); any = true; }
+            }
+            if (any) words.Add(word.ToString());
+            return words.ToArray();
+        }
+    }
+}

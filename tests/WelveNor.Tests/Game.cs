@@ -1,0 +1,30 @@
+// Test helper: starts the plug-in as the host does, in a fresh config folder, and keeps the
+// tests in one collection without parallelization (the plug-in keeps static state).
+using System;
+using System.IO;
+using WelveNor.Host;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace WelveNor.Tests
+{
+    public sealed class Game
+    {
+        public readonly StringWriter Output = new();
+        public readonly Session Host;
+        public readonly string ConfigPath;
+
+        public Game(string? configPath = null)
+        {
+            ConfigPath = configPath ?? Path.Combine(Path.GetTempPath(), "welvenor-test-" + Guid.NewGuid().ToString("N"));
+            Host = new Session(Output);
+            Host.Start(ConfigPath);
+        }
+
+        public void Run(params string[] lines)
+        {
+            foreach (string line in lines) Host.Execute(line);
+        }
+    }
+}
