@@ -29,6 +29,47 @@ namespace WelveNor.Host
             });
             Verb("get", "get <section> <key>", a => _out.WriteLine($"[{a[1]}] {a[2]} = {Plugin.Config[a[1], a[2]].GetSerializedValue()}"));
             Verb("frames", "frames <n>   (runs n frames of 0.1 s)", a => Frames.Run(int.Parse(a[1]), 0.1f));
+            Verb("give", "give <prefab> <n>   (adds items to the player's inventory)", a =>
+            {
+                bool added = Player.m_localPlayer.GetInventory().AddItem(a[1], a.Length > 2 ? int.Parse(a[2]) : 1, 1, 0, 0, "") != null;
+                _out.WriteLine(added ? $"Gave {a[1]}" : $"No item {a[1]}, or no room");
+            });
+            Verb("inventory", "inventory", _ =>
+            {
+                foreach (ItemDrop.ItemData item in Player.m_localPlayer.GetInventory().GetAllItems())
+                    _out.WriteLine($"  {Localization.instance.Localize(item.m_shared.m_name)} x{item.m_stack}");
+            });
+            Verb("spawn", "spawn <prefab>   (places a copy of a game prefab beside the player)", a =>
+            {
+                GameObject prefab = ZNetScene.instance.GetPrefab(a[1]);
+                if (prefab == null) { _out.WriteLine($"No prefab {a[1]}"); return; }
+                GameObject spawned = UnityEngine.Object.Instantiate(prefab, Player.m_localPlayer.transform.position + Vector3.forward * 2, Quaternion.identity);
+                Frames.Run(1, 0.1f);
+                _out.WriteLine($"Spawned {spawned.name}");
+            });
+            Verb("messages", "messages   (the messages shown to the player since the last look)", _ => PrintMessages());
+        }
+
+        private int _messagesShown;
+
+        private void PrintMessages()
+        {
+            if (MessageHud.instance == null) return;
+            foreach (string message in MessageHud.instance.m_shown.Skip(_messagesShown)) _out.WriteLine("  Message " + message);
+            _messagesShown = MessageHud.instance.m_shown.Count;
+        }
+
+        /// <summary>Builds the game's world as the game does after the plug-in has loaded: network, scene registries, HUD and the local player.</summary>
+        private void BuildWorld()
+        {
+            var main = new GameObject("_GameMain");
+            main.AddComponent<ZNet>();
+            main.AddComponent<ZNetScene>();
+            main.AddComponent<ObjectDB>();
+            new GameObject("Hud").AddComponent<MessageHud>();
+            GameObject player = UnityEngine.Object.Instantiate(ZNetScene.instance.GetPrefab("Player"), Vector3.zero, Quaternion.identity);
+            Player.m_localPlayer = player.GetComponent<Player>();
+            Frames.Run(1, 0.1f);
         }
 
         private void Verb(string name, string usage, Action<string[]> run) => _verbs[name] = (usage, run);
@@ -42,6 +83,7 @@ namespace WelveNor.Host
             Directory.CreateDirectory(configPath);
             var loader = new GameObject("BepInEx_Manager");
             Plugin = loader.AddComponent<WelveNorPlugin>();
+            BuildWorld();
         }
 
         /// <summary>Runs one typed command line; an unknown verb or a failure is reported, not thrown.</summary>

@@ -1,0 +1,76 @@
+// Stand-in for the game's networking, in process: ZNetView and its ZDO (the object's network
+// record, owned by a peer), ZDOID, and ZNet with this game's peer id and world id.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public struct ZDOID : IEquatable<ZDOID>
+{
+    public long UserID;
+    public uint ID;
+    public ZDOID(long userID, uint id) { UserID = userID; ID = id; }
+    public static ZDOID None => default;
+    public bool IsNone() => UserID == 0 && ID == 0;
+    public bool Equals(ZDOID other) => UserID == other.UserID && ID == other.ID;
+    public override bool Equals(object obj) => obj is ZDOID other && Equals(other);
+    public override int GetHashCode() => HashCode.Combine(UserID, ID);
+    public static bool operator ==(ZDOID a, ZDOID b) => a.Equals(b);
+    public static bool operator !=(ZDOID a, ZDOID b) => !a.Equals(b);
+    public override string ToString() => UserID + ":" + ID;
+}
+
+public class ZDO
+{
+    private static uint s_nextId = 1;
+    public ZDOID m_uid;
+    private long m_owner;
+    private readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
+
+    public ZDO(long owner)
+    {
+        m_owner = owner;
+        m_uid = new ZDOID(owner, s_nextId++);
+    }
+
+    public long GetOwner() => m_owner;
+    public void SetOwner(long owner) => m_owner = owner;
+    public bool IsOwner() => ZNet.instance == null || m_owner == ZNet.GetUID();
+    public void Set(string name, object value) => m_values[name] = value;
+    public int GetInt(string name, int defaultValue = 0) => m_values.TryGetValue(name, out object v) ? (int)v : defaultValue;
+    public long GetLong(string name, long defaultValue = 0) => m_values.TryGetValue(name, out object v) ? (long)v : defaultValue;
+    public string GetString(string name, string defaultValue = "") => m_values.TryGetValue(name, out object v) ? (string)v : defaultValue;
+    public bool GetBool(string name, bool defaultValue = false) => m_values.TryGetValue(name, out object v) ? (bool)v : defaultValue;
+}
+
+public class ZNetView : MonoBehaviour
+{
+    private ZDO m_zdo;
+
+    protected virtual void Awake()
+    {
+        m_zdo = new ZDO(ZNet.GetUID());
+    }
+
+    public ZDO GetZDO() => m_zdo;
+    public bool IsValid() => m_zdo != null;
+    public bool IsOwner() => m_zdo != null && m_zdo.IsOwner();
+    public void ClaimOwnership() => m_zdo?.SetOwner(ZNet.GetUID());
+}
+
+public class ZNet : MonoBehaviour
+{
+    public static ZNet instance;
+    /// <summary>Stand-in only: the peer id of this game; the host changes it to act as another peer.</summary>
+    public static long m_localUid = 1;
+    /// <summary>Stand-in only: the world's unique id, set by the host per run.</summary>
+    public static long m_worldUid = 1;
+    public bool m_isServer = true;
+
+    protected virtual void Awake() => instance = this;
+    protected virtual void OnDestroy() { if (instance == this) instance = null; }
+
+    public static long GetUID() => m_localUid;
+    public long GetWorldUID() => m_worldUid;
+    public bool IsServer() => m_isServer;
+    public bool IsDedicated() => false;
+}
