@@ -2,6 +2,7 @@
 // record, owned by a peer), ZDOID, and ZNet with this game's peer id and world id.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public struct ZDOID : IEquatable<ZDOID>
@@ -66,10 +67,25 @@ public class ZNet : MonoBehaviour
     public static long m_worldUid = 1;
     public bool m_isServer = true;
 
-    protected virtual void Awake() => instance = this;
-    protected virtual void OnDestroy() { if (instance == this) instance = null; }
+    protected virtual void Awake()
+    {
+        instance = this;
+        new ZRoutedRpc(m_isServer);
+    }
+
+    protected virtual void OnDestroy()
+    {
+        if (instance != this) return;
+        instance = null;
+        ZRoutedRpc.instance = null;
+        ZRoutedRpc.ClearPending();
+    }
+
+    /// <summary>Stand-in only: the peer ids of the game's other peers (players connected with this one).</summary>
+    public static readonly List<long> m_peerIDs = new List<long>();
 
     public static long GetUID() => m_localUid;
+    internal static IEnumerable<long> GetPeerIDs() => m_peerIDs.Append(m_localUid).Distinct();
     public long GetWorldUID() => m_worldUid;
     public bool IsServer() => m_isServer;
     public bool IsDedicated() => false;
