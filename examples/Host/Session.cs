@@ -6,7 +6,9 @@ using System.Linq;
 using System.Text;
 using BepInEx;
 using HarmonyLib;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace WelveNor.Host
 {
@@ -48,9 +50,60 @@ namespace WelveNor.Host
                 _out.WriteLine($"Spawned {spawned.name}");
             });
             Verb("messages", "messages   (the messages shown to the player since the last look)", _ => PrintMessages());
+            Verb("interact", "interact <object>   (the player's use key on a spawned object, by prefab name)", a =>
+            {
+                GameObject target = UnityEngine.Object.FindObjectsByType<GameObject>(FindObjectsSortMode.None).FirstOrDefault(g => Utils.GetPrefabName(g) == a[1] && g.GetComponent<Interactable>() != null);
+                if (target == null) { _out.WriteLine($"Nothing named {a[1]} to interact with"); return; }
+                target.GetComponent<Interactable>().Interact(Player.m_localPlayer, false, false);
+                _out.WriteLine($"Interacted with {target.name}");
+            });
+            Verb("key", "key <KeyCode>   (presses a key for one frame)", a =>
+            {
+                if (!Enum.TryParse(a[1], true, out KeyCode key)) { _out.WriteLine($"No key {a[1]}"); return; }
+                Input.Press(key);
+                Frames.Run(1, 0.1f);
+            });
+            Verb("setkey", "setkey <key>   (sets a world global key)", a => ZoneSystem.instance.SetGlobalKey(a[1]));
+            Verb("select", "select <row>   (clicks a row of the open store, from 1)", a =>
+            {
+                int row = int.Parse(a[1]);
+                if (row < 1 || row > StoreGui.instance.m_listRoot.childCount) { _out.WriteLine($"No row {row}"); return; }
+                StoreGui.instance.m_listRoot.GetChild(row - 1).GetComponent<Button>().onClick.Invoke();
+            });
+            Verb("click", "click <label>   (clicks the visible button with that label)", a =>
+            {
+                Button button = UnityEngine.Object.FindObjectsByType<Button>(FindObjectsSortMode.None)
+                    .FirstOrDefault(b => b.GetComponentsInChildren<TMP_Text>().Any(t => t.text.Equals(a[1], StringComparison.OrdinalIgnoreCase)));
+                if (button == null) _out.WriteLine($"No button {a[1]}");
+                else if (!button.interactable) _out.WriteLine($"{a[1]} is disabled: {button.GetComponent<UITooltip>()?.m_text}");
+                else button.onClick.Invoke();
+            });
+            Verb("show", "show   (the open store: coins, rows, buttons; then the new messages)", _ =>
+            {
+                StoreGui store = StoreGui.instance;
+                if (store != null && store.m_rootPanel.activeSelf) PrintStore(store);
+                PrintMessages();
+            });
         }
 
         private int _messagesShown;
+
+        private void PrintStore(StoreGui store)
+        {
+            string Icon(Transform t) => t.Find("coin icon").GetComponent<Image>().sprite?.name ?? "";
+            _out.WriteLine($"Store of {Localization.instance.Localize(store.m_trader.m_name)}: {store.m_coinText.text} [{Icon(store.m_rootPanel.transform)}]");
+            if (store.m_trader.m_lastSaid.Length > 0) _out.WriteLine($"  {Localization.instance.Localize(store.m_trader.m_name)} says: {store.m_trader.m_lastSaid}");
+            int number = 0;
+            foreach (Transform row in store.m_listRoot)
+            {
+                TMP_Text name = row.Find("name").GetComponent<TMP_Text>();
+                string selected = row.Find("selected").gameObject.activeSelf ? ">" : " ";
+                string greyed = name.color == Color.white ? "" : "  (greyed)";
+                _out.WriteLine($"  {selected} {++number}. {name.text}  {row.Find("price").GetComponent<TMP_Text>().text} [{Icon(row)}]{greyed}");
+            }
+            foreach (Button button in store.m_rootPanel.GetComponentsInChildren<Button>().Where(b => b.transform.parent != store.m_listRoot))
+                _out.WriteLine($"  [{button.GetComponentInChildren<TMP_Text>().text}{(button.interactable ? "" : ": disabled")}]");
+        }
 
         private void PrintMessages()
         {
@@ -67,6 +120,8 @@ namespace WelveNor.Host
             main.AddComponent<ZNetScene>();
             main.AddComponent<ObjectDB>();
             new GameObject("Hud").AddComponent<MessageHud>();
+            main.AddComponent<ZoneSystem>();
+            StoreGui.CreateWindow(MessageHud.instance.transform);
             GameObject player = UnityEngine.Object.Instantiate(ZNetScene.instance.GetPrefab("Player"), Vector3.zero, Quaternion.identity);
             Player.m_localPlayer = player.GetComponent<Player>();
             Frames.Run(1, 0.1f);

@@ -21,6 +21,9 @@ namespace WelveNor.Patches
     /// </summary>
     private static ReverseTrader currentReverseTrader;
 
+    // The offer index of each row: offers that cannot be shown get no row, so the two can differ.
+    private static readonly List<int> rowOfferIndices = new List<int>();
+
     private static string GetSqueeCurrencyPrefab()
     {
       var configured = Config.SqueeCurrencyPrefab?.Value ?? "Coins";
@@ -242,6 +245,7 @@ namespace WelveNor.Patches
       foreach (var go in itemList)
         UnityEngine.Object.Destroy(go);
       itemList.Clear();
+      rowOfferIndices.Clear();
 
       var availablePurchases = reverseTrader.GetAvailablePurchases();
       // The list is never shorter than the base size. For example, 3 offers at spacing 30 give 90,
@@ -280,7 +284,7 @@ namespace WelveNor.Patches
           // -60 - 20 = -80.
           elementTransform.anchoredPosition = new Vector2(xOffset, (i * -itemSpacing) - xOffset);
 
-          var canAfford = ((Humanoid)Player.m_localPlayer).GetInventory().CountItems(purchase.m_itemName, -1, true) >= purchase.m_amount;
+          var canAfford = ((Humanoid)Player.m_localPlayer).GetInventory().CountItems(itemDrop.m_itemData.m_shared.m_name, -1, true) >= purchase.m_amount;
 
           var icon = element.transform.Find("icon").GetComponent<Image>();
           if (icon == null || itemDrop.m_itemData.m_shared.m_icons == null || itemDrop.m_itemData.m_shared.m_icons.Length == 0)
@@ -365,10 +369,10 @@ namespace WelveNor.Patches
             }
           }
 
-          // A copy is needed because the for-loop variable is shared by all iterations, and every
-          // lambda would otherwise see the final value.
-          var capturedIndex = i;
+          // The row's own index, which differs from the offer index once an offer was skipped.
+          var capturedIndex = itemList.Count;
           element.GetComponent<Button>().onClick.AddListener(() => OnSelectedReverseItem(instance, capturedIndex));
+          rowOfferIndices.Add(i);
           itemList.Add(element);
         }
         catch (Exception ex)
@@ -427,10 +431,16 @@ namespace WelveNor.Patches
       return 0;
     }
 
+    private static int GetSelectedReverseOfferIndex(StoreGui instance)
+    {
+      var row = GetSelectedReverseItemIndex(instance);
+      return row < rowOfferIndices.Count ? rowOfferIndices[row] : -1;
+    }
+
     private static void UpdateReverseSellButton(StoreGui instance)
     {
       var availablePurchases = currentReverseTrader.GetAvailablePurchases();
-      var selectedIndex = GetSelectedReverseItemIndex(instance);
+      var selectedIndex = GetSelectedReverseOfferIndex(instance);
 
       if (selectedIndex >= 0 && selectedIndex < availablePurchases.Count)
       {
@@ -635,7 +645,7 @@ namespace WelveNor.Patches
     private static void SellToReverseTrader(StoreGui instance, ReverseTrader reverseTrader)
     {
       var availablePurchases = reverseTrader.GetAvailablePurchases();
-      var selectedIndex = GetSelectedReverseItemIndex(instance);
+      var selectedIndex = GetSelectedReverseOfferIndex(instance);
 
       // The selection can point past the offers if the list changed since the row was clicked.
       if (selectedIndex < 0 || selectedIndex >= availablePurchases.Count)

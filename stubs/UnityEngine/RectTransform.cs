@@ -12,6 +12,12 @@ namespace UnityEngine
         public Vector2 offsetMax { get; set; }
         public Rect rect => new Rect(0, 0, sizeDelta.x, sizeDelta.y);
 
+        public enum Axis { Horizontal, Vertical }
+
+        /// <summary>Sets the width or height, keeping the anchors.</summary>
+        public void SetSizeWithCurrentAnchors(Axis axis, float size) =>
+            sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
+
         internal void CopyRect(RectTransform from)
         {
             anchorMin = from.anchorMin;

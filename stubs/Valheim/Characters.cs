@@ -48,6 +48,7 @@ public class Player : Humanoid
     public static readonly List<Player> s_players = new List<Player>();
     public long m_playerID;
     public string m_playerName = "Player";
+    public CraftingStation m_currentStation;
 
     protected override void Awake()
     {

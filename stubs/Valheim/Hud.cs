@@ -36,6 +36,8 @@ public class Localization
         { "inventory_full", "Inventory full" },
         { "msg_missingrequirement", "Missing requirement" },
         { "item_coins", "Coins" },
+        { "item_trophy_deer", "Deer trophy" },
+        { "item_silver", "Silver" },
     };
 
     public void AddWord(string key, string value) => m_translations[key] = value;

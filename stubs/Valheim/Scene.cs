@@ -95,9 +95,20 @@ public class Piece : MonoBehaviour
     }
 }
 
-public class CraftingStation : MonoBehaviour
+public class CraftingStation : MonoBehaviour, Interactable
 {
     public string m_name = "";
+
+    /// <summary>Opens the station for a player: the game shows its crafting panel; here the station becomes the player's current one.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public bool Interact(Humanoid user, bool repeat, bool alt)
+    {
+        if (repeat || !(user is Player player)) return false;
+        player.m_currentStation = this;
+        return true;
+    }
+
+    public bool UseItem(Humanoid user, ItemDrop.ItemData item) => false;
 }
 
 public static class Utils
