@@ -76,7 +76,11 @@ namespace WelveNor.Host
                     .FirstOrDefault(b => b.GetComponentsInChildren<TMP_Text>().Any(t => t.text.Equals(a[1], StringComparison.OrdinalIgnoreCase)));
                 if (button == null) _out.WriteLine($"No button {a[1]}");
                 else if (!button.interactable) _out.WriteLine($"{a[1]} is disabled: {button.GetComponent<UITooltip>()?.m_text}");
-                else button.onClick.Invoke();
+                else
+                {
+                    button.onClick.Invoke();
+                    Frames.Run(1, 0.1f);
+                }
             });
             Verb("show", "show   (the open store: coins, rows, buttons; then the new messages)", _ =>
             {

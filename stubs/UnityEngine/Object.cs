@@ -117,7 +117,7 @@ namespace UnityEngine
             return copy;
         }
 
-        private static readonly HashSet<string> EngineFields = new() { "_id", "m_destroyed", "_gameObject", "m_awoken", "m_started", "m_enabled", "m_invokes", "m_coroutines" };
+        private static readonly HashSet<string> EngineFields = new() { "_id", "m_destroyed", "_gameObject", "m_awoken", "m_started", "m_enabled", "m_invokes", "m_coroutines", "_parent", "m_children" };
 
         private static void CopyFields(object from, object to, Dictionary<object, object> map)
         {

@@ -10,8 +10,9 @@ namespace UnityEngine.Events
     [Serializable]
     public class UnityEvent
     {
-        private List<UnityAction> m_persistentCalls = new();
-        private List<UnityAction> m_calls = new();
+        // Internal rather than private, so Instantiate's copy of a derived event (ButtonClickedEvent) sees them.
+        internal List<UnityAction> m_persistentCalls = new();
+        internal List<UnityAction> m_calls = new();
 
         public void AddListener(UnityAction call) => m_calls.Add(call);
         public void RemoveListener(UnityAction call) => m_calls.Remove(call);

@@ -39,6 +39,13 @@ public class Humanoid : Character
 {
     public Inventory m_inventory = new Inventory("Inventory", null, 8, 4);
 
+    // Each character gets its own inventory on waking; a copy made by Instantiate would share the prefab's.
+    protected override void Awake()
+    {
+        base.Awake();
+        m_inventory = new Inventory("Inventory", null, 8, 4);
+    }
+
     public Inventory GetInventory() => m_inventory;
 }
 

@@ -249,7 +249,7 @@ public class StoreGui : MonoBehaviour
         root.SetActive(false);
         StoreGui store = root.AddComponent<StoreGui>();
         store.m_coinPrefab = ObjectDB.instance.GetItemPrefab("Coins").GetComponent<ItemDrop>();
-        Sprite coinIcon = store.m_coinPrefab.m_itemData.GetIcon();
+        Sprite coinIcon = Sprite.Create(new Texture2D(64, 64) { name = "coin" }, new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
         GameObject panel = Element("StorePanel", root.transform);
         panel.SetActive(false);
         store.m_rootPanel = panel;
