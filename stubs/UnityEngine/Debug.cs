@@ -27,7 +27,7 @@ namespace UnityEngine
 
         public static event LogCallback? logMessageReceived;
         public static string version => "0.0.0";
-        public static string productName => "Valheim";
+        public static string productName => "game";
         public static bool isBatchMode => true;
         public static bool isEditor => false;
         public static bool isFocused => true;
