@@ -48,6 +48,49 @@ namespace WelveNor.Host
                 _out.WriteLine($"Spawned {spawned.name}");
             });
             Verb("messages", "messages   (the messages shown to the player since the last look)", _ => PrintMessages());
+            Verb("server", "server   (the host acts as the server, peer 1)", _ => ActAs(ServerUid, true));
+            Verb("client", "client <n>   (the host acts as the client peer n, with its own settings)", a => ActAs(long.Parse(a[1]), false));
+            Verb("join", "join <n>   (peer n joins the server; the host then acts as that client)", a =>
+            {
+                long uid = long.Parse(a[1]);
+                ActAs(ServerUid, true);
+                ZNet.instance.AddPeer(uid);
+                ActAs(uid, false);
+                ZNet.m_peerIDs.Add(ServerUid);
+            });
+            Verb("leave", "leave   (the client the host acts as leaves the server)", _ =>
+            {
+                if (ZNet.instance.IsServer()) { _out.WriteLine("The server doesn't leave; 'client <n>' first"); return; }
+                ZNet.instance.Shutdown();
+                _peersOf[ServerUid].Remove(ZNet.m_localUid);
+                _out.WriteLine($"Peer {ZNet.m_localUid} left the server");
+            });
+        }
+
+        private const long ServerUid = 1;
+        private readonly Dictionary<long, List<long>> _peersOf = new();
+
+        /// <summary>
+        /// The plug-in's settings are one set per process, so the host acting as another peer swaps
+        /// that peer's state in: its peer id, role and peers, and its own config file, which BepInEx
+        /// then reads again. Each peer's file is kept beside the plug-in's as peer&lt;n&gt;.cfg.
+        /// </summary>
+        private void ActAs(long uid, bool server)
+        {
+            string PeerFile(long peer) => Path.Combine(Path.GetDirectoryName(ConfigFile)!, $"peer{peer}.cfg");
+            Plugin.Config.Save();
+            File.Copy(ConfigFile, PeerFile(ZNet.m_localUid), true);
+            _peersOf[ZNet.m_localUid] = ZNet.m_peerIDs.ToList();
+            ZNet.m_localUid = uid;
+            ZNet.instance.m_isServer = server;
+            ZNet.m_peerIDs.Clear();
+            ZNet.m_peerIDs.AddRange(_peersOf.GetValueOrDefault(uid, new List<long>()));
+            if (File.Exists(PeerFile(uid)))
+            {
+                File.Copy(PeerFile(uid), ConfigFile, true);
+                Plugin.Config.Reload();
+            }
+            _out.WriteLine(server ? $"Acting as the server, peer {uid}" : $"Acting as client peer {uid}");
         }
 
         private int _messagesShown;
@@ -79,6 +122,8 @@ namespace WelveNor.Host
         {
             new Harmony(WelveNorPlugin.GUID).UnpatchAll(WelveNorPlugin.GUID);
             Frames.Reset();
+            ZNet.m_localUid = ServerUid;
+            ZNet.m_peerIDs.Clear();
             Paths.ConfigPath = configPath;
             Directory.CreateDirectory(configPath);
             var loader = new GameObject("BepInEx_Manager");

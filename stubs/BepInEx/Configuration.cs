@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Text;
 
 namespace BepInEx.Configuration
@@ -60,8 +61,10 @@ namespace BepInEx.Configuration
             Description = description;
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public string GetSerializedValue() => Serialize(BoxedValue);
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void SetSerializedValue(string value) => BoxedValue = Deserialize(value, SettingType);
 
         internal static string Serialize(object value) => value switch
@@ -178,6 +181,7 @@ namespace BepInEx.Configuration
             }
         }
 
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public void Save()
         {
             var text = new StringBuilder();

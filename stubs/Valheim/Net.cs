@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 
 public struct ZDOID : IEquatable<ZDOID>
@@ -67,6 +68,7 @@ public class ZNet : MonoBehaviour
     public static long m_worldUid = 1;
     public bool m_isServer = true;
 
+    [MethodImpl(MethodImplOptions.NoInlining)]
     protected virtual void Awake()
     {
         instance = this;
@@ -89,4 +91,18 @@ public class ZNet : MonoBehaviour
     public long GetWorldUID() => m_worldUid;
     public bool IsServer() => m_isServer;
     public bool IsDedicated() => false;
+
+    /// <summary>The server's call when a client has joined: from now on it is one of the peers.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void AddPeer(long uid)
+    {
+        if (!m_peerIDs.Contains(uid)) m_peerIDs.Add(uid);
+    }
+
+    /// <summary>The game's call when it leaves the server it was connected to: it has no peers any more.</summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    public void Shutdown()
+    {
+        m_peerIDs.Clear();
+    }
 }

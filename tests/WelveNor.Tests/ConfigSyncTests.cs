@@ -1,0 +1,59 @@
+using WelveNor.Registration;
+using Xunit;
+
+namespace WelveNor.Tests
+{
+    public class ConfigSyncTests
+    {
+        private const string SetResetVersion = "set \"10 - Quest Board - General\" \"03 - Quest Reset Version\" ";
+
+        /// <summary>Client 2 has its own Quest Reset Version 1, the server 3; client 2 joins and a frame delivers the server's values.</summary>
+        private static Game JoinedClient()
+        {
+            var game = new Game();
+            game.Run("client 2", SetResetVersion + "1", "server", SetResetVersion + "3", "join 2", "frames 1");
+            return game;
+        }
+
+        [Fact]
+        public void AJoiningClientGetsTheServersValueAndItsOwnComesBackWhenItLeaves()
+        {
+            Game game = JoinedClient();
+            Assert.Equal(3, Config.QuestResetVersion.Value);
+
+            game.Run("leave");
+            Assert.Equal(1, Config.QuestResetVersion.Value);
+        }
+
+        [Fact]
+        public void AChangeOnTheServerReachesTheJoinedClientWhoseOwnValueStaysInItsFile()
+        {
+            Game game = JoinedClient();
+            game.Run("server", SetResetVersion + "7", "client 2", "frames 1");
+            Assert.Equal(7, Config.QuestResetVersion.Value);
+
+            game.Run("leave");
+            Assert.Equal(1, Config.QuestResetVersion.Value);
+        }
+
+        [Fact]
+        public void AValueTheJoinedClientSetsOnlyChangesItsOwnKeptValue()
+        {
+            Game game = JoinedClient();
+            game.Run(SetResetVersion + "5");
+            Assert.Equal(3, Config.QuestResetVersion.Value);
+
+            game.Run("leave");
+            Assert.Equal(5, Config.QuestResetVersion.Value);
+        }
+
+        [Fact]
+        public void AnEntryBoundAsNotSynchronizedIsNotOverwritten()
+        {
+            var game = new Game();
+            var local = WelveNorPlugin.context.config("99 - Local", "Value", 0, "", false);
+            game.Run("client 2", "set \"99 - Local\" Value 1", "server", "join 2", "frames 1");
+            Assert.Equal(1, local.Value);
+        }
+    }
+}
