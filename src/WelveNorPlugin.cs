@@ -1,7 +1,9 @@
+using System.Linq;
 using BepInEx;
 using BepInEx.Configuration;
 using BepInEx.Logging;
 using ServerSync;
+using UnityEngine;
 
 namespace WelveNor
 {
@@ -28,6 +30,20 @@ namespace WelveNor
             configSync = new ConfigSync(GUID);
 
             Registration.Config.RegisterAllConfigs(Config, GUID);
+
+            // After the settings: Location reads SpawnToskiCamp when it builds the Toski camp.
+            Registration.Item.RegisterAll("welvenor");
+            Registration.Location.RegisterAll("welvenor");
+            Registration.Piece.RegisterAll("welvenor");
+        }
+
+        /// <summary>
+        /// The loaded asset bundle of that name, or null. The registration loads "welvenor" from
+        /// the embedded resource; other code reads its art from the same loaded bundle.
+        /// </summary>
+        public static AssetBundle GetAssetBundle(string name)
+        {
+            return AssetBundle.GetAllLoadedAssetBundles().FirstOrDefault(bundle => bundle.name == name);
         }
 
         /// <summary>

@@ -47,10 +47,41 @@ namespace WelveNor.Host
                 Frames.Run(1, 0.1f);
                 _out.WriteLine($"Spawned {spawned.name}");
             });
+            Verb("prefab", "prefab <name>   (a game prefab's components, item text, taming and natural spawning)", a => ShowPrefab(a[1]));
+            Verb("recipe", "recipe <item>   (the item's recipes: station, ingredients, craft amount)", a =>
+            {
+                foreach (Recipe recipe in ObjectDB.instance.m_recipes.Where(r => r.m_item != null && r.m_item.name == a[1]))
+                {
+                    string station = recipe.m_craftingStation != null ? $"{recipe.m_craftingStation.name} ({recipe.m_craftingStation.m_name}) level {recipe.m_minStationLevel}" : "no station";
+                    string ingredients = string.Join(", ", recipe.m_resources.Select(r => $"{r.m_resItem.name} x{r.m_amount}"));
+                    _out.WriteLine($"{Localization.instance.Localize(recipe.m_item.m_itemData.m_shared.m_name)} x{recipe.m_amount} at {station}: {ingredients}");
+                }
+            });
+            Verb("locations", "locations   (the locations the world generator knows, with their placement settings)", _ =>
+            {
+                foreach (ZoneLocation l in ZoneSystem.instance.m_locations)
+                    _out.WriteLine($"  {l.m_prefabName}: {(l.m_enable ? "spawns" : "does not spawn")}, {l.m_biome} ({l.m_biomeArea}), distance {l.m_minDistance}-{l.m_maxDistance}, altitude {l.m_minAltitude}-{l.m_maxAltitude}, group '{l.m_group}', " +
+                        $"count {l.m_quantity}{(l.m_unique ? ", unique" : "")}{(l.m_prioritized ? ", prioritized" : "")}, map icon {(l.m_icon != null ? l.m_icon.name : "none")}");
+            });
             Verb("messages", "messages   (the messages shown to the player since the last look)", _ => PrintMessages());
         }
 
         private int _messagesShown;
+
+        private void ShowPrefab(string name)
+        {
+            GameObject prefab = ZNetScene.instance.GetPrefab(name);
+            if (prefab == null) { _out.WriteLine($"No prefab {name}"); return; }
+            _out.WriteLine($"{name}: {string.Join(", ", prefab.GetComponents<Component>().Select(c => c.GetType().Name))}");
+            if (prefab.GetComponent<ItemDrop>() is ItemDrop item)
+                _out.WriteLine($"  {Localization.instance.Localize(item.m_itemData.m_shared.m_name)}: {Localization.instance.Localize(item.m_itemData.m_shared.m_description)}");
+            if (prefab.GetComponent<MonsterAI>() is MonsterAI ai)
+            {
+                _out.WriteLine($"  {(prefab.GetComponent<Tameable>() != null ? "tameable" : "not tameable")}, eats: {string.Join(", ", ai.m_consumeItems.Select(f => f.name))}");
+                bool spawns = UnityEngine.Object.FindObjectsOfType<SpawnSystem>().Any(s => s.m_spawners.Any(d => d.m_prefab == prefab && d.m_enabled));
+                _out.WriteLine($"  {(spawns ? "spawns" : "does not spawn")} naturally");
+            }
+        }
 
         private void PrintMessages()
         {
@@ -66,6 +97,8 @@ namespace WelveNor.Host
             main.AddComponent<ZNet>();
             main.AddComponent<ZNetScene>();
             main.AddComponent<ObjectDB>();
+            main.AddComponent<ZoneSystem>();
+            main.AddComponent<SpawnSystem>();
             new GameObject("Hud").AddComponent<MessageHud>();
             GameObject player = UnityEngine.Object.Instantiate(ZNetScene.instance.GetPrefab("Player"), Vector3.zero, Quaternion.identity);
             Player.m_localPlayer = player.GetComponent<Player>();
