@@ -50,7 +50,9 @@ namespace WelveNor.Host
             Verb("prefab", "prefab <name>   (a game prefab's components, item text, taming and natural spawning)", a => ShowPrefab(a[1]));
             Verb("recipe", "recipe <item>   (the item's recipes: station, ingredients, craft amount)", a =>
             {
-                foreach (Recipe recipe in ObjectDB.instance.m_recipes.Where(r => r.m_item != null && r.m_item.name == a[1]))
+                List<Recipe> recipes = ObjectDB.instance.m_recipes.Where(r => r.m_item != null && r.m_item.name == a[1]).ToList();
+                if (recipes.Count == 0) _out.WriteLine($"No recipe makes {a[1]}");
+                foreach (Recipe recipe in recipes)
                 {
                     string station = recipe.m_craftingStation != null ? $"{recipe.m_craftingStation.name} ({recipe.m_craftingStation.m_name}) level {recipe.m_minStationLevel}" : "no station";
                     string ingredients = string.Join(", ", recipe.m_resources.Select(r => $"{r.m_resItem.name} x{r.m_amount}"));
