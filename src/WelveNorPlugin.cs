@@ -1,8 +1,10 @@
+using System.Linq;
 using BepInEx;
 using BepInEx.Configuration;
 using BepInEx.Logging;
 using HarmonyLib;
 using ServerSync;
+using UnityEngine;
 
 namespace WelveNor
 {
@@ -31,6 +33,20 @@ namespace WelveNor
             Registration.Config.RegisterAllConfigs(Config, GUID);
 
             new Harmony(GUID).PatchAll();
+
+            // After the settings: Location reads SpawnToskiCamp when it builds the Toski camp.
+            Registration.Item.RegisterAll("welvenor");
+            Registration.Location.RegisterAll("welvenor");
+            Registration.Piece.RegisterAll("welvenor");
+        }
+
+        /// <summary>
+        /// The loaded asset bundle of that name, or null. The registration loads "welvenor" from
+        /// the embedded resource; other code reads its art from the same loaded bundle.
+        /// </summary>
+        public static AssetBundle GetAssetBundle(string name)
+        {
+            return AssetBundle.GetAllLoadedAssetBundles().FirstOrDefault(bundle => bundle.name == name);
         }
 
         /// <summary>

@@ -49,6 +49,24 @@ namespace WelveNor.Host
                 Frames.Run(1, 0.1f);
                 _out.WriteLine($"Spawned {spawned.name}");
             });
+            Verb("prefab", "prefab <name>   (a game prefab's components, item text, taming and natural spawning)", a => ShowPrefab(a[1]));
+            Verb("recipe", "recipe <item>   (the item's recipes: station, ingredients, craft amount)", a =>
+            {
+                List<Recipe> recipes = ObjectDB.instance.m_recipes.Where(r => r.m_item != null && r.m_item.name == a[1]).ToList();
+                if (recipes.Count == 0) _out.WriteLine($"No recipe makes {a[1]}");
+                foreach (Recipe recipe in recipes)
+                {
+                    string station = recipe.m_craftingStation != null ? $"{recipe.m_craftingStation.name} ({recipe.m_craftingStation.m_name}) level {recipe.m_minStationLevel}" : "no station";
+                    string ingredients = string.Join(", ", recipe.m_resources.Select(r => $"{r.m_resItem.name} x{r.m_amount}"));
+                    _out.WriteLine($"{Localization.instance.Localize(recipe.m_item.m_itemData.m_shared.m_name)} x{recipe.m_amount} at {station}: {ingredients}");
+                }
+            });
+            Verb("locations", "locations   (the locations the world generator knows, with their placement settings)", _ =>
+            {
+                foreach (ZoneLocation l in ZoneSystem.instance.m_locations)
+                    _out.WriteLine($"  {l.m_prefabName}: {(l.m_enable ? "spawns" : "does not spawn")}, {l.m_biome} ({l.m_biomeArea}), distance {l.m_minDistance}-{l.m_maxDistance}, altitude {l.m_minAltitude}-{l.m_maxAltitude}, group '{l.m_group}', " +
+                        $"count {l.m_quantity}{(l.m_unique ? ", unique" : "")}{(l.m_prioritized ? ", prioritized" : "")}, map icon {(l.m_icon != null ? l.m_icon.name : "none")}");
+            });
             Verb("messages", "messages   (the messages shown to the player since the last look)", _ => PrintMessages());
             Verb("interact", "interact <object>   (the player's use key on a spawned object, by prefab name)", a =>
             {
@@ -88,6 +106,49 @@ namespace WelveNor.Host
                 if (store != null && store.m_rootPanel.activeSelf) PrintStore(store);
                 PrintMessages();
             });
+            Verb("server", "server   (the host acts as the server, peer 1)", _ => ActAs(ServerUid, true));
+            Verb("client", "client <n>   (the host acts as the client peer n, with its own settings)", a => ActAs(long.Parse(a[1]), false));
+            Verb("join", "join <n>   (peer n joins the server; the host then acts as that client)", a =>
+            {
+                long uid = long.Parse(a[1]);
+                ActAs(ServerUid, true);
+                ZNet.instance.AddPeer(uid);
+                ActAs(uid, false);
+                ZNet.m_peerIDs.Add(ServerUid);
+            });
+            Verb("leave", "leave   (the client the host acts as leaves the server)", _ =>
+            {
+                if (ZNet.instance.IsServer()) { _out.WriteLine("The server doesn't leave; 'client <n>' first"); return; }
+                ZNet.instance.Shutdown();
+                _peersOf[ServerUid].Remove(ZNet.m_localUid);
+                _out.WriteLine($"Peer {ZNet.m_localUid} left the server");
+            });
+        }
+
+        private const long ServerUid = 1;
+        private readonly Dictionary<long, List<long>> _peersOf = new();
+
+        /// <summary>
+        /// The plug-in's settings are one set per process, so the host acting as another peer swaps
+        /// that peer's state in: its peer id, role and peers, and its own config file, which BepInEx
+        /// then reads again. Each peer's file is kept beside the plug-in's as peer&lt;n&gt;.cfg.
+        /// </summary>
+        private void ActAs(long uid, bool server)
+        {
+            string PeerFile(long peer) => Path.Combine(Path.GetDirectoryName(ConfigFile)!, $"peer{peer}.cfg");
+            Plugin.Config.Save();
+            File.Copy(ConfigFile, PeerFile(ZNet.m_localUid), true);
+            _peersOf[ZNet.m_localUid] = ZNet.m_peerIDs.ToList();
+            ZNet.m_localUid = uid;
+            ZNet.instance.m_isServer = server;
+            ZNet.m_peerIDs.Clear();
+            ZNet.m_peerIDs.AddRange(_peersOf.GetValueOrDefault(uid, new List<long>()));
+            if (File.Exists(PeerFile(uid)))
+            {
+                File.Copy(PeerFile(uid), ConfigFile, true);
+                Plugin.Config.Reload();
+            }
+            _out.WriteLine(server ? $"Acting as the server, peer {uid}" : $"Acting as client peer {uid}");
         }
 
         private int _messagesShown;
@@ -109,6 +170,21 @@ namespace WelveNor.Host
                 _out.WriteLine($"  [{button.GetComponentInChildren<TMP_Text>().text}{(button.interactable ? "" : ": disabled")}]");
         }
 
+        private void ShowPrefab(string name)
+        {
+            GameObject prefab = ZNetScene.instance.GetPrefab(name);
+            if (prefab == null) { _out.WriteLine($"No prefab {name}"); return; }
+            _out.WriteLine($"{name}: {string.Join(", ", prefab.GetComponents<Component>().Select(c => c.GetType().Name))}");
+            if (prefab.GetComponent<ItemDrop>() is ItemDrop item)
+                _out.WriteLine($"  {Localization.instance.Localize(item.m_itemData.m_shared.m_name)}: {Localization.instance.Localize(item.m_itemData.m_shared.m_description)}");
+            if (prefab.GetComponent<MonsterAI>() is MonsterAI ai)
+            {
+                _out.WriteLine($"  {(prefab.GetComponent<Tameable>() != null ? "tameable" : "not tameable")}, eats: {string.Join(", ", ai.m_consumeItems.Select(f => f.name))}");
+                bool spawns = UnityEngine.Object.FindObjectsOfType<SpawnSystem>().Any(s => s.m_spawners.Any(d => d.m_prefab == prefab && d.m_enabled));
+                _out.WriteLine($"  {(spawns ? "spawns" : "does not spawn")} naturally");
+            }
+        }
+
         private void PrintMessages()
         {
             if (MessageHud.instance == null) return;
@@ -123,8 +199,9 @@ namespace WelveNor.Host
             main.AddComponent<ZNet>();
             main.AddComponent<ZNetScene>();
             main.AddComponent<ObjectDB>();
-            new GameObject("Hud").AddComponent<MessageHud>();
             main.AddComponent<ZoneSystem>();
+            main.AddComponent<SpawnSystem>();
+            new GameObject("Hud").AddComponent<MessageHud>();
             StoreGui.CreateWindow(MessageHud.instance.transform);
             GameObject player = UnityEngine.Object.Instantiate(ZNetScene.instance.GetPrefab("Player"), Vector3.zero, Quaternion.identity);
             Player.m_localPlayer = player.GetComponent<Player>();
@@ -138,6 +215,8 @@ namespace WelveNor.Host
         {
             new Harmony(WelveNorPlugin.GUID).UnpatchAll(WelveNorPlugin.GUID);
             Frames.Reset();
+            ZNet.m_localUid = ServerUid;
+            ZNet.m_peerIDs.Clear();
             Paths.ConfigPath = configPath;
             Directory.CreateDirectory(configPath);
             var loader = new GameObject("BepInEx_Manager");
