@@ -73,6 +73,7 @@ namespace WelveNor.Host
                 GameObject target = UnityEngine.Object.FindObjectsByType<GameObject>(FindObjectsSortMode.None).FirstOrDefault(g => Utils.GetPrefabName(g) == a[1] && g.GetComponent<Interactable>() != null);
                 if (target == null) { _out.WriteLine($"Nothing named {a[1]} to interact with"); return; }
                 target.GetComponent<Interactable>().Interact(Player.m_localPlayer, false, false);
+                Frames.Run(1, 0.1f);
                 _out.WriteLine($"Interacted with {target.name}");
             });
             Verb("key", "key <KeyCode>   (presses a key for one frame)", a =>
