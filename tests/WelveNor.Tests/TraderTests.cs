@@ -29,7 +29,8 @@ namespace WelveNor.Tests
             Assert.Equal(2, Held("TrophyDeer"));
             Assert.Equal(2, Held("Coins"));
             string output = game.Output.ToString();
-            Assert.Contains("> 1. Deer trophy  2 [coin]\n", output);
+            Assert.Contains("> 1. Deer trophy  2 [coin]", output);
+            Assert.DoesNotContain("(greyed)", output);
             Assert.Contains("Message TopLeft: Sold Deer trophy x1 for 2 Coins", output);
         }
 
