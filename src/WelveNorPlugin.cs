@@ -1,7 +1,11 @@
 using BepInEx;
 using BepInEx.Configuration;
 using BepInEx.Logging;
+using HarmonyLib;
 using ServerSync;
+using System.IO;
+using System.Linq;
+using UnityEngine;
 
 namespace WelveNor
 {
@@ -28,6 +32,22 @@ namespace WelveNor
             configSync = new ConfigSync(GUID);
 
             Registration.Config.RegisterAllConfigs(Config, GUID);
+            new Harmony(GUID).PatchAll();
+            TownQuests.TownQuestConfigRefresh.Register();
+        }
+
+        /// <summary>
+        /// The plugin's embedded asset bundle by name: the one already loaded, or else loaded once
+        /// from the resource "WelveNor.assets.&lt;name&gt;". Null when there is no such resource.
+        /// </summary>
+        public static AssetBundle GetAssetBundle(string name)
+        {
+            AssetBundle loaded = AssetBundle.GetAllLoadedAssetBundles().FirstOrDefault(b => b.name == name);
+            if (loaded != null)
+                return loaded;
+
+            using Stream stream = typeof(WelveNorPlugin).Assembly.GetManifestResourceStream("WelveNor.assets." + name);
+            return stream == null ? null! : AssetBundle.LoadFromStream(stream);
         }
 
         /// <summary>

@@ -4,9 +4,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using BepInEx;
 using HarmonyLib;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace WelveNor.Host
 {
@@ -48,7 +51,50 @@ namespace WelveNor.Host
                 _out.WriteLine($"Spawned {spawned.name}");
             });
             Verb("messages", "messages   (the messages shown to the player since the last look)", _ => PrintMessages());
+            Verb("place", "place <location>   (places a location prefab of the plug-in's bundle beside the player)", a =>
+            {
+                GameObject prefab = WelveNorPlugin.GetAssetBundle("welvenor").LoadAsset<GameObject>(a[1]);
+                if (prefab == null) { _out.WriteLine($"No location {a[1]}"); return; }
+                GameObject placed = UnityEngine.Object.Instantiate(prefab, Player.m_localPlayer.transform.position + Vector3.forward * 5, Quaternion.identity);
+                Frames.Run(1, 0.1f);
+                _out.WriteLine($"Placed {placed.name}");
+            });
+            Verb("interact", "interact <object>   (looks at the named object and uses it, as the player's use key does)", a =>
+            {
+                GameObject? target = GameObject.Find(a[1]) ?? GameObject.Find(a[1] + "(Clone)");
+                if (target == null) { _out.WriteLine($"No {a[1]} here"); return; }
+                Hoverable hoverable = target.GetComponentInParent<Hoverable>();
+                if (hoverable != null) _out.WriteLine("  " + Plain(hoverable.GetHoverText()));
+                _out.WriteLine(Player.m_localPlayer.Interact(target, false, false) ? $"Used {a[1]}" : "Nothing happens");
+            });
+            Verb("click", "click <label>   (clicks a visible button by its text or object name)", a =>
+            {
+                string label = string.Join(" ", a.Skip(1));
+                Button? button = UnityEngine.Object.FindObjectsByType<Text>(FindObjectsSortMode.None)
+                    .Where(t => Plain(t.text).Equals(label, StringComparison.OrdinalIgnoreCase)).Select(t => t.GetComponentInParent<Button>())
+                    .Concat(UnityEngine.Object.FindObjectsByType<Button>(FindObjectsSortMode.None).Where(b => b.name.Equals(label, StringComparison.OrdinalIgnoreCase)))
+                    .FirstOrDefault(b => b != null);
+                if (button == null) { _out.WriteLine($"No button {label}"); return; }
+                _out.WriteLine(button.IsInteractable() ? $"Clicked {label}" : $"{label} can't be clicked now");
+                button.OnPointerClick(new PointerEventData());
+            });
+            Verb("key", "key <KeyCode>   (presses a key, e.g. Escape or Mouse0, and runs a frame)", a =>
+            {
+                Input.Press(Enum.Parse<KeyCode>(a[1], true));
+                Frames.Run(1, 0.1f);
+            });
+            Verb("show", "show   (the texts of the open UI, then the messages since the last look)", _ =>
+            {
+                foreach (Canvas canvas in UnityEngine.Object.FindObjectsByType<Canvas>(FindObjectsSortMode.None))
+                    foreach (Text text in canvas.GetComponentsInChildren<Text>())
+                        if (text.enabled && text.color.a > 0f && Plain(text.text).Trim().Length > 0) _out.WriteLine("  " + Plain(text.text));
+                if (Menu.IsVisible()) _out.WriteLine("  (the game's menu is open)");
+                PrintMessages();
+            });
         }
+
+        /// <summary>A text as the player reads it: rich-text tags left out, lines joined with " / ".</summary>
+        private static string Plain(string text) => Regex.Replace(text ?? "", "<[^>]*>", "").Replace("\n", " / ");
 
         private int _messagesShown;
 
@@ -67,6 +113,9 @@ namespace WelveNor.Host
             main.AddComponent<ZNetScene>();
             main.AddComponent<ObjectDB>();
             new GameObject("Hud").AddComponent<MessageHud>();
+            MessageHud.instance.gameObject.AddComponent<Hud>();
+            new GameObject("Menu").AddComponent<Menu>();
+            new GameObject("Main Camera").AddComponent<GameCamera>();
             GameObject player = UnityEngine.Object.Instantiate(ZNetScene.instance.GetPrefab("Player"), Vector3.zero, Quaternion.identity);
             Player.m_localPlayer = player.GetComponent<Player>();
             Frames.Run(1, 0.1f);

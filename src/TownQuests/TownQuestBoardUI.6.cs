@@ -388,11 +388,6 @@ namespace WelveNor.TownQuests
         }
         private static string _pendingCancelQuestId = "";
         private static string _questTrackerTemplate = "";
-        private enum QuestBoardViewMode
-        {
-            BiomeView,
-            FullQuestList
-        }
         private static QuestBoardViewMode _currentViewMode = QuestBoardViewMode.BiomeView;
         private static int _selectedBiomeIndex = 0;
         /// <summary>

@@ -731,7 +731,7 @@ namespace WelveNor.TownQuests
             escButton.colors = escColors;
 
             // The label is stretched to fill the button.
-            var escText = CreateText(escGo.transform, "ESC", Vector2.zero, Vector2.zero, 9, TextAnchor.MiddleCenter, bold: true);
+            var escText = CreateText(escGo.transform, "ESC", Vector2.zero, Vector2.zero, 9, TextAnchor.MiddleCenter, bold: true, stretch: true);
             var escTextRect = escText.rectTransform;
             escTextRect.anchorMin = Vector2.zero;
             escTextRect.anchorMax = Vector2.one;

@@ -50,6 +50,13 @@ namespace UnityEngine
             Releasing.Clear();
         }
 
+        /// <summary>Forgets this frame's presses and releases, so no later reader sees them this frame.</summary>
+        public static void ResetInputAxes()
+        {
+            Down.Clear();
+            Up.Clear();
+        }
+
         public static bool GetKeyDown(KeyCode key) => Down.Contains(key);
         public static bool GetKey(KeyCode key) => Held.Contains(key);
         public static bool GetKeyUp(KeyCode key) => Up.Contains(key);

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 
-public class Character : MonoBehaviour
+public partial class Character : MonoBehaviour
 {
     public string m_name = "";
     public float m_health = 10f;
@@ -42,7 +42,7 @@ public class Humanoid : Character
     public Inventory GetInventory() => m_inventory;
 }
 
-public class Player : Humanoid
+public partial class Player : Humanoid
 {
     public static Player m_localPlayer;
     public static readonly List<Player> s_players = new List<Player>();
