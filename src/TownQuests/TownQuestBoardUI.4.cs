@@ -66,7 +66,7 @@ namespace WelveNor.TownQuests
                         // Custom Biome Quest layout:
                         // - No completed/in-progress strip
                         // - Background remains unchanged
-                        // - In-progress is shown by the glow toggle
+                        // - In-progress is shown by the glow toggle and a cancel button
                         card.ProgressText.text =
                             string.Format("0 / {0}", quest.RequiredAmount);
 
@@ -86,7 +86,11 @@ namespace WelveNor.TownQuests
                         card.ProgressText.color =
                             new Color(0.94f, 0.78f, 0.48f, 1f);
 
-                        card.ActionArea.SetActive(false);
+                        card.ActionArea.SetActive(true);
+                        SetClaimRewardButtonVisual(card, false);
+                        card.ActionAreaImage.color = NormalAction;
+                        card.ActionButtonText.text = "CANCEL MISSION";
+                        card.ActionButtonText.fontSize = 11;
                         card.MainButton.interactable = false;
 
                         card.DarkOverlay.color =
@@ -147,7 +151,11 @@ namespace WelveNor.TownQuests
                     card.StatusStrip.SetActive(true);
                     card.StatusStripImage.color = InProgressOrange;
                     card.StatusStripText.text = "IN PROGRESS";
-                    card.ActionArea.SetActive(false);
+                    card.ActionArea.SetActive(true);
+                    SetClaimRewardButtonVisual(card, false);
+                    card.ActionAreaImage.color = NormalAction;
+                    card.ActionButton.interactable = true;
+                    card.ActionButtonText.text = "CANCEL MISSION";
                     card.ProgressText.text =
                         BuildQuestProgressText(quest, prog);
 
