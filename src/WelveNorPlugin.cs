@@ -2,6 +2,7 @@ using System.Linq;
 using BepInEx;
 using BepInEx.Configuration;
 using BepInEx.Logging;
+using HarmonyLib;
 using ServerSync;
 using UnityEngine;
 
@@ -35,6 +36,9 @@ namespace WelveNor
             Registration.Item.RegisterAll("welvenor");
             Registration.Location.RegisterAll("welvenor");
             Registration.Piece.RegisterAll("welvenor");
+
+            new Harmony(GUID).PatchAll();
+            TownQuests.TownQuestConfigRefresh.Register();
         }
 
         /// <summary>
