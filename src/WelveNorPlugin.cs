@@ -32,12 +32,13 @@ namespace WelveNor
 
             Registration.Config.RegisterAllConfigs(Config, GUID);
 
-            new Harmony(GUID).PatchAll();
-
             // After the settings: Location reads SpawnToskiCamp when it builds the Toski camp.
             Registration.Item.RegisterAll("welvenor");
             Registration.Location.RegisterAll("welvenor");
             Registration.Piece.RegisterAll("welvenor");
+
+            new Harmony(GUID).PatchAll();
+            TownQuests.TownQuestConfigRefresh.Register();
         }
 
         /// <summary>

@@ -4,10 +4,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using BepInEx;
 using HarmonyLib;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace WelveNor.Host
@@ -68,44 +70,12 @@ namespace WelveNor.Host
                         $"count {l.m_quantity}{(l.m_unique ? ", unique" : "")}{(l.m_prioritized ? ", prioritized" : "")}, map icon {(l.m_icon != null ? l.m_icon.name : "none")}");
             });
             Verb("messages", "messages   (the messages shown to the player since the last look)", _ => PrintMessages());
-            Verb("interact", "interact <object>   (the player's use key on a spawned object, by prefab name)", a =>
-            {
-                GameObject target = UnityEngine.Object.FindObjectsByType<GameObject>(FindObjectsSortMode.None).FirstOrDefault(g => Utils.GetPrefabName(g) == a[1] && g.GetComponent<Interactable>() != null);
-                if (target == null) { _out.WriteLine($"Nothing named {a[1]} to interact with"); return; }
-                target.GetComponent<Interactable>().Interact(Player.m_localPlayer, false, false);
-                Frames.Run(1, 0.1f);
-                _out.WriteLine($"Interacted with {target.name}");
-            });
-            Verb("key", "key <KeyCode>   (presses a key for one frame)", a =>
-            {
-                if (!Enum.TryParse(a[1], true, out KeyCode key)) { _out.WriteLine($"No key {a[1]}"); return; }
-                Input.Press(key);
-                Frames.Run(1, 0.1f);
-            });
             Verb("setkey", "setkey <key>   (sets a world global key)", a => ZoneSystem.instance.SetGlobalKey(a[1]));
             Verb("select", "select <row>   (clicks a row of the open store, from 1)", a =>
             {
                 int row = int.Parse(a[1]);
                 if (row < 1 || row > StoreGui.instance.m_listRoot.childCount) { _out.WriteLine($"No row {row}"); return; }
                 StoreGui.instance.m_listRoot.GetChild(row - 1).GetComponent<Button>().onClick.Invoke();
-            });
-            Verb("click", "click <label>   (clicks the visible button with that label)", a =>
-            {
-                Button button = UnityEngine.Object.FindObjectsByType<Button>(FindObjectsSortMode.None)
-                    .FirstOrDefault(b => b.GetComponentsInChildren<TMP_Text>().Any(t => t.text.Equals(a[1], StringComparison.OrdinalIgnoreCase)));
-                if (button == null) _out.WriteLine($"No button {a[1]}");
-                else if (!button.interactable) _out.WriteLine($"{a[1]} is disabled: {button.GetComponent<UITooltip>()?.m_text}");
-                else
-                {
-                    button.onClick.Invoke();
-                    Frames.Run(1, 0.1f);
-                }
-            });
-            Verb("show", "show   (the open store: coins, rows, buttons; then the new messages)", _ =>
-            {
-                StoreGui store = StoreGui.instance;
-                if (store != null && store.m_rootPanel.activeSelf) PrintStore(store);
-                PrintMessages();
             });
             Verb("server", "server   (the host acts as the server, peer 1)", _ => ActAs(ServerUid, true));
             Verb("client", "client <n>   (the host acts as the client peer n, with its own settings)", a => ActAs(long.Parse(a[1]), false));
@@ -123,6 +93,47 @@ namespace WelveNor.Host
                 ZNet.instance.Shutdown();
                 _peersOf[ServerUid].Remove(ZNet.m_localUid);
                 _out.WriteLine($"Peer {ZNet.m_localUid} left the server");
+            });
+            Verb("place", "place <location>   (places a location prefab of the plug-in's bundle beside the player)", a =>
+            {
+                GameObject prefab = WelveNorPlugin.GetAssetBundle("welvenor").LoadAsset<GameObject>(a[1]);
+                if (prefab == null) { _out.WriteLine($"No location {a[1]}"); return; }
+                GameObject placed = UnityEngine.Object.Instantiate(prefab, Player.m_localPlayer.transform.position + Vector3.forward * 5, Quaternion.identity);
+                Frames.Run(1, 0.1f);
+                _out.WriteLine($"Placed {placed.name}");
+            });
+            Verb("interact", "interact <object>   (looks at the named object and uses it, as the player's use key does)", a =>
+            {
+                GameObject? target = GameObject.Find(a[1]) ?? GameObject.Find(a[1] + "(Clone)");
+                if (target == null) { _out.WriteLine($"No {a[1]} here"); return; }
+                Hoverable hoverable = target.GetComponentInParent<Hoverable>();
+                if (hoverable != null) _out.WriteLine("  " + Plain(hoverable.GetHoverText()));
+                _out.WriteLine(Player.m_localPlayer.Interact(target, false, false) ? $"Used {a[1]}" : "Nothing happens");
+            });
+            Verb("click", "click <label>   (clicks a visible button by its text or object name)", a =>
+            {
+                string label = string.Join(" ", a.Skip(1));
+                Button? button = UnityEngine.Object.FindObjectsByType<Text>(FindObjectsSortMode.None)
+                    .Where(t => Plain(t.text).Equals(label, StringComparison.OrdinalIgnoreCase)).Select(t => t.GetComponentInParent<Button>())
+                    .Concat(UnityEngine.Object.FindObjectsByType<Button>(FindObjectsSortMode.None).Where(b => b.name.Equals(label, StringComparison.OrdinalIgnoreCase)))
+                    .FirstOrDefault(b => b != null);
+                if (button == null) { _out.WriteLine($"No button {label}"); return; }
+                _out.WriteLine(button.IsInteractable() ? $"Clicked {label}" : $"{label} can't be clicked now");
+                button.OnPointerClick(new PointerEventData());
+            });
+            Verb("key", "key <KeyCode>   (presses a key, e.g. Escape or Mouse0, and runs a frame)", a =>
+            {
+                Input.Press(Enum.Parse<KeyCode>(a[1], true));
+                Frames.Run(1, 0.1f);
+            });
+            Verb("show", "show   (the texts of the open UI, then the messages since the last look)", _ =>
+            {
+                foreach (Canvas canvas in UnityEngine.Object.FindObjectsByType<Canvas>(FindObjectsSortMode.None))
+                    foreach (Text text in canvas.GetComponentsInChildren<Text>())
+                        if (text.enabled && text.color.a > 0f && Plain(text.text).Trim().Length > 0) _out.WriteLine("  " + Plain(text.text));
+                if (Menu.IsVisible()) _out.WriteLine("  (the game's menu is open)");
+                if (StoreGui.instance != null && StoreGui.instance.m_rootPanel.activeSelf) PrintStore(StoreGui.instance);
+                PrintMessages();
             });
         }
 
@@ -152,6 +163,9 @@ namespace WelveNor.Host
             _out.WriteLine(server ? $"Acting as the server, peer {uid}" : $"Acting as client peer {uid}");
         }
 
+        /// <summary>A text as the player reads it: rich-text tags left out, lines joined with " / ".</summary>
+        private static string Plain(string text) => Regex.Replace(text ?? "", "<[^>]*>", "").Replace("\n", " / ");
+
         private int _messagesShown;
 
         private void PrintStore(StoreGui store)
@@ -168,7 +182,7 @@ namespace WelveNor.Host
                 _out.WriteLine($"  {selected} {++number}. {name.text}  {row.Find("price").GetComponent<TMP_Text>().text} [{Icon(row)}]{greyed}");
             }
             foreach (Button button in store.m_rootPanel.GetComponentsInChildren<Button>().Where(b => b.transform.parent != store.m_listRoot))
-                _out.WriteLine($"  [{button.GetComponentInChildren<TMP_Text>().text}{(button.interactable ? "" : ": disabled")}]");
+                _out.WriteLine($"  [{button.GetComponentInChildren<TMP_Text>().text}{(button.interactable ? "" : ": disabled, " + button.GetComponent<UITooltip>().m_text)}]");
         }
 
         private void ShowPrefab(string name)
@@ -203,6 +217,9 @@ namespace WelveNor.Host
             main.AddComponent<ZoneSystem>();
             main.AddComponent<SpawnSystem>();
             new GameObject("Hud").AddComponent<MessageHud>();
+            MessageHud.instance.gameObject.AddComponent<Hud>();
+            new GameObject("Menu").AddComponent<Menu>();
+            new GameObject("Main Camera").AddComponent<GameCamera>();
             StoreGui.CreateWindow(MessageHud.instance.transform);
             GameObject player = UnityEngine.Object.Instantiate(ZNetScene.instance.GetPrefab("Player"), Vector3.zero, Quaternion.identity);
             Player.m_localPlayer = player.GetComponent<Player>();

@@ -9,7 +9,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class Trader : MonoBehaviour, Interactable
+public class Trader : MonoBehaviour, Hoverable, Interactable
 {
     public string m_name = "Haldor";
     public float m_greetRange = 5f;
@@ -64,13 +64,15 @@ public class Trader : MonoBehaviour, Interactable
         if (hold) return false;
         StoreGui.instance.Show(this);
         Say(m_randomStartTrade);
-        return false;
+        return true;
     }
 
     public bool UseItem(Humanoid user, ItemDrop.ItemData item) => false;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public string GetHoverText() => Localization.instance.Localize(m_name) + "\n[E] Trade";
+
+    public string GetHoverName() => Localization.instance.Localize(m_name);
 
     /// <summary>The items for sale: those without a required global key, and those whose key is set.</summary>
     public List<TradeItem> GetAvailableItems() =>
@@ -106,6 +108,8 @@ public class StoreGui : MonoBehaviour
     }
 
     private void OnDestroy() { if (instance == this) instance = null; }
+
+    public static bool IsVisible() => instance != null && instance.m_rootPanel.activeSelf;
 
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void Show(Trader trader)
@@ -270,8 +274,8 @@ public class StoreGui : MonoBehaviour
         Element("coin icon", row.transform).AddComponent<Image>().sprite = coinIcon;
         Element("selected", row.transform).SetActive(false);
         store.m_listElement = row;
-        store.m_buyButton = LabelledButton("BuyButton", "Buy", panel.transform, store.OnBuyItem);
-        store.m_sellButton = LabelledButton("SellButton", "Sell", panel.transform, store.OnSellItem);
+        store.m_buyButton = LabelledButton("Buy", panel.transform, store.OnBuyItem);
+        store.m_sellButton = LabelledButton("Sell", panel.transform, store.OnSellItem);
         store.m_tooltipAnchor = (RectTransform)Element("TooltipAnchor", panel.transform).transform;
         root.transform.SetParent(parent, false);
         root.SetActive(true);
@@ -285,9 +289,9 @@ public class StoreGui : MonoBehaviour
         return element;
     }
 
-    private static Button LabelledButton(string name, string label, Transform parent, UnityEngine.Events.UnityAction onClick)
+    private static Button LabelledButton(string label, Transform parent, UnityEngine.Events.UnityAction onClick)
     {
-        GameObject go = Element(name, parent);
+        GameObject go = Element(label, parent);
         Button button = go.AddComponent<Button>();
         go.AddComponent<UITooltip>();
         Element("Text", go.transform).AddComponent<TMP_Text>().text = label;

@@ -38,11 +38,12 @@ namespace WelveNor.Tests
         public void AnOfferThePlayerCannotPayIsGreyedAndItsSaleRefused()
         {
             var game = AtSquee("TrophyDeer,1,Coins,2");
-            game.Run("click Sell");
+            game.Run("click Sell", "show");
             Assert.Empty(Player.m_localPlayer.GetInventory().GetAllItems());
             string output = game.Output.ToString();
             Assert.Contains("Deer trophy  2 [coin]  (greyed)", output);
-            Assert.Contains("Sell is disabled: Missing requirement", output);
+            Assert.Contains("Sell can't be clicked now", output);
+            Assert.Contains("[Sell: disabled, Missing requirement]", output);
         }
 
         [Fact]
@@ -106,11 +107,11 @@ namespace WelveNor.Tests
         public void BuyingFromToskiWithTooLittleCurrencyIsRefused()
         {
             var game = AtToski("give Silver 99");
-            game.Run("click Buy");
+            game.Run("click Buy", "show");
             Assert.Equal(0, Held(ToskiItem));
             Assert.Equal(99, Held("Silver"));
             Assert.Equal(500, Held("Coins"));
-            Assert.Contains("Buy is disabled: Missing requirement", game.Output.ToString());
+            Assert.Contains("[Buy: disabled, Missing requirement]", game.Output.ToString());
         }
     }
 }
