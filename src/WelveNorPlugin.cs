@@ -1,6 +1,7 @@
 using BepInEx;
 using BepInEx.Configuration;
 using BepInEx.Logging;
+using HarmonyLib;
 using ServerSync;
 
 namespace WelveNor
@@ -28,6 +29,11 @@ namespace WelveNor
             configSync = new ConfigSync(GUID);
 
             Registration.Config.RegisterAllConfigs(Config, GUID);
+            new Harmony(GUID).PatchAll();
+
+            Patches.LogFilter.Initialize();
+            Shaders.VanillaShaders.RegisterAssetBundle("welvenor");
+            Shaders.VanillaShaders.InitLogFilter();
         }
 
         /// <summary>

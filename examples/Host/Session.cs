@@ -48,7 +48,46 @@ namespace WelveNor.Host
                 _out.WriteLine($"Spawned {spawned.name}");
             });
             Verb("messages", "messages   (the messages shown to the player since the last look)", _ => PrintMessages());
+            Verb("goto", "goto <object> | goto <x> <y> <z>   (moves the player there, runs a frame)", a =>
+            {
+                Player.m_localPlayer.transform.position = a.Length > 2
+                    ? new Vector3(float.Parse(a[1]), float.Parse(a[2]), float.Parse(a[3]))
+                    : (FindSpawned(a[1]) ?? throw new KeyNotFoundException()).transform.position;
+                Frames.Run(1, 0.1f);
+                _out.WriteLine($"Player at {Player.m_localPlayer.transform.position}");
+            });
+            Verb("music", "music   (what the game's music manager plays)", _ =>
+            {
+                MusicMan music = MusicMan.instance;
+                string playing = music.m_musicSource.isPlaying ? "playing" : "stopped";
+                _out.WriteLine($"  Music {music.m_currentMusic?.m_name ?? "none"}, {playing}, queued {music.m_queuedMusic?.m_name ?? "none"}, group {music.m_musicSource.outputAudioMixerGroup?.name ?? "none"}");
+            });
+            Verb("sounds", "sounds <object>   (a spawned object's audio sources and their mixer groups)", a =>
+            {
+                foreach (AudioSource source in (FindSpawned(a[1]) ?? throw new KeyNotFoundException()).GetComponentsInChildren<AudioSource>(true))
+                    _out.WriteLine($"  Sound {source.name}: group {source.outputAudioMixerGroup?.name ?? "none"}, {(source.isPlaying ? "playing" : "stopped")}");
+            });
+            Verb("materials", "materials <object>   (a spawned object's materials and shaders)", a =>
+            {
+                foreach (Renderer renderer in (FindSpawned(a[1]) ?? throw new KeyNotFoundException()).GetComponentsInChildren<Renderer>(true))
+                    foreach (Material material in renderer.sharedMaterials)
+                        _out.WriteLine($"  Material {renderer.name}: {material.name}, shader {material.shader.name} ({(material.shader.isSupported && material.shader.passCount > 0 ? "working" : "stub")})");
+            });
+            Verb("log", "log   (the log lines written since the last look)", _ =>
+            {
+                foreach (string line in _log.Skip(_logShown).ToList()) _out.WriteLine("  Log " + line);
+                _logShown = _log.Count;
+            });
+            BepInEx.Logging.Logger.LineWritten += _log.Add;
         }
+
+        private readonly List<string> _log = new();
+        private int _logShown;
+
+        /// <summary>The latest spawned (live, non-asset) object of a prefab name.</summary>
+        private static GameObject? FindSpawned(string name) =>
+            UnityEngine.Object.FindObjectsByType<GameObject>(FindObjectsInactive.Include, FindObjectsSortMode.None)
+                .LastOrDefault(g => g.transform.parent == null && Utils.GetPrefabName(g) == name);
 
         private int _messagesShown;
 
@@ -67,6 +106,7 @@ namespace WelveNor.Host
             main.AddComponent<ZNetScene>();
             main.AddComponent<ObjectDB>();
             new GameObject("Hud").AddComponent<MessageHud>();
+            UnityEngine.Object.Instantiate(GameContent.Bundle.LoadAsset<GameObject>("_MusicMan"));
             GameObject player = UnityEngine.Object.Instantiate(ZNetScene.instance.GetPrefab("Player"), Vector3.zero, Quaternion.identity);
             Player.m_localPlayer = player.GetComponent<Player>();
             Frames.Run(1, 0.1f);
@@ -80,6 +120,7 @@ namespace WelveNor.Host
             new Harmony(WelveNorPlugin.GUID).UnpatchAll(WelveNorPlugin.GUID);
             Frames.Reset();
             Paths.ConfigPath = configPath;
+            BepInEx.Logging.UnityLogSource.Attach();
             Directory.CreateDirectory(configPath);
             var loader = new GameObject("BepInEx_Manager");
             Plugin = loader.AddComponent<WelveNorPlugin>();

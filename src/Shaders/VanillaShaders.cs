@@ -476,14 +476,13 @@ namespace WelveNor.Shaders
             // If a game material with the same name is cached, use it instead
             if (s_materialCache.TryGetValue(materialName, out Material cachedMaterial))
             {
-                // The same instance means this already is the game's material, so there is nothing
-                // to swap.
+                // The same instance is this material itself (the game has none of its name), so its
+                // shader is fixed by name below.
                 if (material.GetInstanceID() != cachedMaterial.GetInstanceID())
                 {
                     s_totalFixed++;
                     return cachedMaterial;
                 }
-                return null;
             }
 
             // Material not in cache - find by shader name as fallback

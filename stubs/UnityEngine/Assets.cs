@@ -10,6 +10,7 @@
 //                                     asset), lists comma-separated
 //       + <listField> [field=value]   appends an element of a list field of the component
 //   sprite <name> | texture <name> [w h] | shader <name> [stub] | material <name> <shader>
+//   audioclip <name> | mixergroup <name>
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -171,6 +172,8 @@ namespace UnityEngine
                         Shader matShader = _assets.TryGetValue("shader:" + shaderName, out Object? s) ? (Shader)s : new Shader { name = shaderName, isSupported = false, passCount = 0 };
                         _assets[assetName] = new Material(matShader) { name = assetName };
                         break;
+                    case "audioclip": _assets[assetName] = new AudioClip { name = assetName }; break;
+                    case "mixergroup": _assets[assetName] = new Audio.AudioMixerGroup { name = assetName }; break;
                     default: throw new FormatException($"Unknown bundle entry '{kind}'");
                 }
             }

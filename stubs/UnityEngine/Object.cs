@@ -103,9 +103,9 @@ namespace UnityEngine
             var map = new Dictionary<object, object>();
             GameObject clone = source.CloneTree(map, parent);
             clone.name = source.name + "(Clone)";
-            if (position.HasValue) clone.transform.position = position.Value;
             foreach (var pair in map)
                 if (pair.Value is Component c) CopyFields(pair.Key, c, map);
+            if (position.HasValue) clone.transform.position = position.Value;
             clone.WakeTree();
             return original is GameObject ? clone : (Object)map[original];
         }

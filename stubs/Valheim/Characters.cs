@@ -11,6 +11,7 @@ public class Character : MonoBehaviour
     public ZNetView m_nview;
     public static readonly List<Character> s_characters = new List<Character>();
 
+    [MethodImpl(MethodImplOptions.NoInlining)]
     protected virtual void Awake()
     {
         m_nview = GetComponent<ZNetView>();

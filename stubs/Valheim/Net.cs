@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 
 public struct ZDOID : IEquatable<ZDOID>
@@ -47,6 +48,7 @@ public class ZNetView : MonoBehaviour
 {
     private ZDO m_zdo;
 
+    [MethodImpl(MethodImplOptions.NoInlining)]
     protected virtual void Awake()
     {
         m_zdo = new ZDO(ZNet.GetUID());
