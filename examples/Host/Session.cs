@@ -66,6 +66,14 @@ namespace WelveNor.Host
                         $"count {l.m_quantity}{(l.m_unique ? ", unique" : "")}{(l.m_prioritized ? ", prioritized" : "")}, map icon {(l.m_icon != null ? l.m_icon.name : "none")}");
             });
             Verb("messages", "messages   (the messages shown to the player since the last look)", _ => PrintMessages());
+            Verb("place", "place <location> <x> <y> <z>   (the world generator places a location it knows there)", a =>
+            {
+                ZoneLocation location = ZoneSystem.instance.m_locations.FirstOrDefault(l => l.m_prefabName == a[1]) ?? throw new KeyNotFoundException();
+                if (!location.m_enable) { _out.WriteLine($"{a[1]} does not spawn"); return; }
+                UnityEngine.Object.Instantiate(location.m_prefab, new Vector3(float.Parse(a[2]), float.Parse(a[3]), float.Parse(a[4])), Quaternion.identity);
+                Frames.Run(1, 0.1f);
+                _out.WriteLine($"Placed {a[1]}");
+            });
             Verb("goto", "goto <object> | goto <x> <y> <z>   (moves the player there, runs a frame)", a =>
             {
                 Player.m_localPlayer.transform.position = a.Length > 2
