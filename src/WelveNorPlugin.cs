@@ -31,12 +31,14 @@ namespace WelveNor
             configSync = new ConfigSync(GUID);
 
             Registration.Config.RegisterAllConfigs(Config, GUID);
-            new Harmony(GUID).PatchAll();
 
             // After the settings: Location reads SpawnToskiCamp when it builds the Toski camp.
             Registration.Item.RegisterAll("welvenor");
             Registration.Location.RegisterAll("welvenor");
             Registration.Piece.RegisterAll("welvenor");
+
+            new Harmony(GUID).PatchAll();
+            TownQuests.TownQuestConfigRefresh.Register();
 
             Patches.LogFilter.Initialize();
             Shaders.VanillaShaders.RegisterAssetBundle("welvenor");

@@ -15,14 +15,14 @@ namespace WelveNor.Tests
         public void InsideTheToskiCampItsMusicPlaysInTheMusicGroupAndTheGamesMusicStops()
         {
             var game = new Game();
-            Assert.Contains("Music meadows, playing", Look(game, "place Toski_campNoTree 100 0 0", "frames 2", "music"));
+            Assert.Contains("Music meadows, playing", Look(game, "music"));
 
-            string inside = Look(game, "goto Toski_campNoTree", "frames 1", "music", "frames 1", "music", "sounds Toski_campNoTree");
+            string inside = Look(game, "place Toski_campNoTree", "music", "frames 1", "music", "sounds Toski_campNoTree");
             Assert.Contains("Music none, stopped, queued none", inside);
             Assert.DoesNotContain("Music meadows", inside);
             Assert.Contains("group Music, playing", inside);
 
-            Assert.Contains("Music meadows, playing", Look(game, "goto 0 0 0", "frames 2", "music"));
+            Assert.Contains("Music meadows, playing", Look(game, "goto 0 0 100", "frames 2", "music"));
         }
 
         [Fact]
