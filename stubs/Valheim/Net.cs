@@ -48,6 +48,7 @@ public class ZNetView : MonoBehaviour
 {
     private ZDO m_zdo;
 
+    [MethodImpl(MethodImplOptions.NoInlining)]
     protected virtual void Awake()
     {
         m_zdo = new ZDO(ZNet.GetUID());
