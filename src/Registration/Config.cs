@@ -958,7 +958,7 @@ namespace WelveNor.Registration
             BerserkerHuntRequiredAmount = SyncConfig(
                 "52 - Quest - Plains - Berserker Hunt",
                 "02 - Required Amount",
-                3,
+                30,
                 "Number of Fuling Berserkers that must be killed."
             );
 
@@ -1068,7 +1068,7 @@ namespace WelveNor.Registration
             SoldierBreakerRewardPrefab = SyncConfig(
                 "62 - Quest - Mistlands - Soldier Breaker",
                 "03 - Reward Prefab",
-                "TrophySeeker",
+                "TrophySeekerBrute",
                 "Prefab name of the reward."
             );
 

@@ -22,11 +22,11 @@ namespace WelveNor.TownQuests
             card.RewardText3.gameObject.SetActive(false);
 
             // These quest ids, items and amounts must match the ones in GiveReward. The card shows
-            // exactly what is paid out, and neither place reads RewardPrefab or RewardAmount for
-            // these two quests.
+            // exactly what is paid out; in both places the first reward is the quest's RewardPrefab
+            // and RewardAmount, from its settings, and the others are fixed.
             if (string.Equals(quest.QuestId, "town_ashlands_spoils_of_the_fallen", StringComparison.OrdinalIgnoreCase))
             {
-                SetRewardSlot(card.RewardIcon, card.RewardText, "GemstoneBlue", 1);
+                SetRewardSlot(card.RewardIcon, card.RewardText, quest.RewardPrefab, quest.RewardAmount);
                 SetRewardSlot(card.RewardIcon2, card.RewardText2, "GemstoneRed", 1);
                 SetRewardSlot(card.RewardIcon3, card.RewardText3, "GemstoneGreen", 1);
 
@@ -36,7 +36,7 @@ namespace WelveNor.TownQuests
 
             if (string.Equals(quest.QuestId, "town_ashlands_heart_of_the_morgen", StringComparison.OrdinalIgnoreCase))
             {
-                SetRewardSlot(card.RewardIcon, card.RewardText, "MoltenCore", 1);
+                SetRewardSlot(card.RewardIcon, card.RewardText, quest.RewardPrefab, quest.RewardAmount);
                 SetRewardSlot(card.RewardIcon2, card.RewardText2, "FlametalOreNew", 20);
 
                 LayoutMultiRewardPairs(card, 2);
@@ -525,7 +525,7 @@ namespace WelveNor.TownQuests
             if (string.Equals(quest.QuestId, "town_ashlands_spoils_of_the_fallen", StringComparison.OrdinalIgnoreCase))
             {
                 return GiveMultipleRewards(
-                    ("GemstoneBlue", 1),
+                    (quest.RewardPrefab, quest.RewardAmount),
                     ("GemstoneRed", 1),
                     ("GemstoneGreen", 1)
                 );
@@ -534,7 +534,7 @@ namespace WelveNor.TownQuests
             if (string.Equals(quest.QuestId, "town_ashlands_heart_of_the_morgen", StringComparison.OrdinalIgnoreCase))
             {
                 return GiveMultipleRewards(
-                    ("MoltenCore", 1),
+                    (quest.RewardPrefab, quest.RewardAmount),
                     ("FlametalOreNew", 20)
                 );
             }
@@ -609,6 +609,7 @@ namespace WelveNor.TownQuests
         {
             // The first three quests are overwritten by position, so the order of the list decides
             // which quest gets which definition. With fewer than three quests, nothing is changed.
+            // Amounts and rewards are left as the quest has them from its settings.
             if (meadowQuests == null || meadowQuests.Count < 3) return;
 
             TownQuest quest1 = meadowQuests[0];
@@ -617,25 +618,16 @@ namespace WelveNor.TownQuests
             TrySetQuestMember(quest1, "Title", "Deer Hunter");
             TrySetQuestMember(quest1, "Type", TownQuestType.Kill);
             TrySetQuestMember(quest1, "TargetPrefab", "Deer");
-            TrySetQuestMember(quest1, "RequiredAmount", 10);
-            TrySetQuestMember(quest1, "RewardPrefab", "Coins");
-            TrySetQuestMember(quest1, "RewardAmount", 60);
 
             TownQuest quest2 = meadowQuests[1];
             TrySetQuestMember(quest2, "Title", "Flint Gatherer");
             TrySetQuestMember(quest2, "Type", TownQuestType.Gather);
             TrySetQuestMember(quest2, "TargetPrefab", "Flint");
-            TrySetQuestMember(quest2, "RequiredAmount", 25);
-            TrySetQuestMember(quest2, "RewardPrefab", "Coins");
-            TrySetQuestMember(quest2, "RewardAmount", 50);
 
             TownQuest quest3 = meadowQuests[2];
             TrySetQuestMember(quest3, "Title", "Berry Forager");
             TrySetQuestMember(quest3, "Type", TownQuestType.Gather);
             TrySetQuestMember(quest3, "TargetPrefab", "Raspberry");
-            TrySetQuestMember(quest3, "RequiredAmount", 50);
-            TrySetQuestMember(quest3, "RewardPrefab", "Coins");
-            TrySetQuestMember(quest3, "RewardAmount", 40);
         }
 
         private static void ApplyBlackForestQuestOverrides(List<TownQuest> blackForestQuests)
@@ -646,27 +638,16 @@ namespace WelveNor.TownQuests
             TrySetQuestMember(quest1, "Title", "Corewood Cutter");
             TrySetQuestMember(quest1, "Type", TownQuestType.Gather);
             TrySetQuestMember(quest1, "TargetPrefab", "RoundLog");
-            TrySetQuestMember(quest1, "RequiredAmount", 60);
-            // CopperOre, TinOre and SurtlingCore rewards use the bundle icons chosen in
-            // GetRewardIcon.
-            TrySetQuestMember(quest1, "RewardPrefab", "CopperOre");
-            TrySetQuestMember(quest1, "RewardAmount", 16);
 
             TownQuest quest2 = blackForestQuests[1];
             TrySetQuestMember(quest2, "Title", "Thistle Forager");
             TrySetQuestMember(quest2, "Type", TownQuestType.Gather);
             TrySetQuestMember(quest2, "TargetPrefab", "Thistle");
-            TrySetQuestMember(quest2, "RequiredAmount", 40);
-            TrySetQuestMember(quest2, "RewardPrefab", "TinOre");
-            TrySetQuestMember(quest2, "RewardAmount", 8);
 
             TownQuest quest3 = blackForestQuests[2];
             TrySetQuestMember(quest3, "Title", "Troll Trouble");
             TrySetQuestMember(quest3, "Type", TownQuestType.Kill);
             TrySetQuestMember(quest3, "TargetPrefab", "Troll");
-            TrySetQuestMember(quest3, "RequiredAmount", 5);
-            TrySetQuestMember(quest3, "RewardPrefab", "SurtlingCore");
-            TrySetQuestMember(quest3, "RewardAmount", 5);
         }
 
         private static void ApplySwampQuestOverrides(List<TownQuest> swampQuests)
@@ -677,25 +658,16 @@ namespace WelveNor.TownQuests
             TrySetQuestMember(quest1, "Title", "Chains of the Mire");
             TrySetQuestMember(quest1, "Type", TownQuestType.Gather);
             TrySetQuestMember(quest1, "TargetPrefab", "Chain");
-            TrySetQuestMember(quest1, "RequiredAmount", 10);
-            TrySetQuestMember(quest1, "RewardPrefab", "WitheredBone");
-            TrySetQuestMember(quest1, "RewardAmount", 1);
 
             TownQuest quest2 = swampQuests[1];
             TrySetQuestMember(quest2, "Title", "Ooze Exterminator");
             TrySetQuestMember(quest2, "Type", TownQuestType.Kill);
             TrySetQuestMember(quest2, "TargetPrefab", "BlobElite");
-            TrySetQuestMember(quest2, "RequiredAmount", 1);
-            TrySetQuestMember(quest2, "RewardPrefab", "Guck");
-            TrySetQuestMember(quest2, "RewardAmount", 10);
 
             TownQuest quest3 = swampQuests[2];
             TrySetQuestMember(quest3, "Title", "Abomination Slayer");
             TrySetQuestMember(quest3, "Type", TownQuestType.Kill);
             TrySetQuestMember(quest3, "TargetPrefab", "Abomination");
-            TrySetQuestMember(quest3, "RequiredAmount", 5);
-            TrySetQuestMember(quest3, "RewardPrefab", "IronScrap");
-            TrySetQuestMember(quest3, "RewardAmount", 10);
         }
 
         private static void ApplyMountainQuestOverrides(List<TownQuest> mountainQuests)
@@ -706,27 +678,16 @@ namespace WelveNor.TownQuests
             TrySetQuestMember(quest1, "Title", "Frozen Harvest");
             TrySetQuestMember(quest1, "Type", TownQuestType.Gather);
             TrySetQuestMember(quest1, "TargetPrefab", "FreezeGland");
-            TrySetQuestMember(quest1, "RequiredAmount", 30);
-            TrySetQuestMember(quest1, "RewardPrefab", "JuteRed");
-            TrySetQuestMember(quest1, "RewardAmount", 5);
 
             TownQuest quest2 = mountainQuests[1];
             TrySetQuestMember(quest2, "Title", "Fangs in the Frost");
             TrySetQuestMember(quest2, "Type", TownQuestType.Kill);
             TrySetQuestMember(quest2, "TargetPrefab", "Fenring");
-            TrySetQuestMember(quest2, "RequiredAmount", 3);
-            // WolfHairBundle uses the bundle icon in GetRewardIcon and falls back to the game
-            // icon.
-            TrySetQuestMember(quest2, "RewardPrefab", "WolfHairBundle");
-            TrySetQuestMember(quest2, "RewardAmount", 6);
 
             TownQuest quest3 = mountainQuests[2];
             TrySetQuestMember(quest3, "Title", "Stonebound Giants");
             TrySetQuestMember(quest3, "Type", TownQuestType.Kill);
             TrySetQuestMember(quest3, "TargetPrefab", "StoneGolem");
-            TrySetQuestMember(quest3, "RequiredAmount", 2);
-            TrySetQuestMember(quest3, "RewardPrefab", "SilverOre");
-            TrySetQuestMember(quest3, "RewardAmount", 10);
         }
 
         private static void ApplyPlainsQuestOverrides(List<TownQuest> plainsQuests)
@@ -737,18 +698,12 @@ namespace WelveNor.TownQuests
             TrySetQuestMember(quest1, "Title", "Death From Above");
             TrySetQuestMember(quest1, "Type", TownQuestType.Kill);
             TrySetQuestMember(quest1, "TargetPrefab", "Deathsquito");
-            TrySetQuestMember(quest1, "RequiredAmount", 10);
-            TrySetQuestMember(quest1, "RewardPrefab", "Tar");
-            TrySetQuestMember(quest1, "RewardAmount", 10);
 
             TownQuest quest2 = plainsQuests[1];
             TrySetQuestMember(quest2, "Title", "A Vile Hunt");
             TrySetQuestMember(quest2, "Description", "Hunt down and kill Vile roaming the Plains.");
             TrySetQuestMember(quest2, "Type", TownQuestType.Kill);
             TrySetQuestMember(quest2, "TargetPrefab", "Unbjorn");
-            TrySetQuestMember(quest2, "RequiredAmount", 1);
-            TrySetQuestMember(quest2, "RewardPrefab", "IronOre");
-            TrySetQuestMember(quest2, "RewardAmount", 10);
 
             TownQuest quest3 = plainsQuests[2];
             TrySetQuestMember(quest3, "Title", "Goblin Slayer");
@@ -756,9 +711,6 @@ namespace WelveNor.TownQuests
             TrySetQuestMember(quest3, "Type", TownQuestType.Kill);
             // This target holds several prefab names joined by '|'.
             TrySetQuestMember(quest3, "TargetPrefab", "Goblin|GoblinBrute|GoblinShaman");
-            TrySetQuestMember(quest3, "RequiredAmount", 30);
-            TrySetQuestMember(quest3, "RewardPrefab", "GoblinTotem");
-            TrySetQuestMember(quest3, "RewardAmount", 1);
         }
 
         private static void ApplyMistlandsQuestOverrides(List<TownQuest> mistlandsQuests)
@@ -769,28 +721,18 @@ namespace WelveNor.TownQuests
             TrySetQuestMember(quest1, "Title", "Mistcap Forager");
             TrySetQuestMember(quest1, "Type", TownQuestType.Gather);
             TrySetQuestMember(quest1, "TargetPrefab", "MushroomMagecap");
-            TrySetQuestMember(quest1, "RequiredAmount", 25);
             // This quest has a second gather target with its own required amount.
             TrySetQuestMember(quest1, "SecondTargetPrefab", "MushroomJotunPuffs");
-            TrySetQuestMember(quest1, "SecondRequiredAmount", 25);
-            TrySetQuestMember(quest1, "RewardPrefab", "RoyalJelly");
-            TrySetQuestMember(quest1, "RewardAmount", 10);
 
             TownQuest quest2 = mistlandsQuests[1];
             TrySetQuestMember(quest2, "Title", "Trophy in the Mist");
             TrySetQuestMember(quest2, "Type", TownQuestType.Gather);
             TrySetQuestMember(quest2, "TargetPrefab", "TrophyGjall");
-            TrySetQuestMember(quest2, "RequiredAmount", 1);
-            TrySetQuestMember(quest2, "RewardPrefab", "BlackCore");
-            TrySetQuestMember(quest2, "RewardAmount", 2);
 
             TownQuest quest3 = mistlandsQuests[2];
             TrySetQuestMember(quest3, "Title", "Soldier Breaker");
             TrySetQuestMember(quest3, "Type", TownQuestType.Kill);
             TrySetQuestMember(quest3, "TargetPrefab", "SeekerBrute");
-            TrySetQuestMember(quest3, "RequiredAmount", 6);
-            TrySetQuestMember(quest3, "RewardPrefab", "TrophySeekerBrute");
-            TrySetQuestMember(quest3, "RewardAmount", 1);
         }
     }
 }

@@ -23,23 +23,14 @@ namespace WelveNor.TownQuests
             TrySetQuestMember(serpent, "Title", "Serpent of the Red Sea");
             TrySetQuestMember(serpent, "Type", TownQuestType.Kill);
             TrySetQuestMember(serpent, "TargetPrefab", "BonemawSerpent");
-            TrySetQuestMember(serpent, "RequiredAmount", 5);
-            TrySetQuestMember(serpent, "RewardPrefab", "BellFragment");
-            TrySetQuestMember(serpent, "RewardAmount", 1);
             TownQuest spoils = ashlandsQuests[1];
             TrySetQuestMember(spoils, "Title", "Spoils of the Fallen");
             TrySetQuestMember(spoils, "Type", TownQuestType.Gather);
             TrySetQuestMember(spoils, "TargetPrefab", "TrophyFallenValkyrie");
-            TrySetQuestMember(spoils, "RequiredAmount", 1);
-            TrySetQuestMember(spoils, "RewardPrefab", "GemstoneBlue");
-            TrySetQuestMember(spoils, "RewardAmount", 1);
             TownQuest heart = ashlandsQuests[2];
             TrySetQuestMember(heart, "Title", "Heart of the Morgen");
             TrySetQuestMember(heart, "Type", TownQuestType.Kill);
             TrySetQuestMember(heart, "TargetPrefab", "Morgen");
-            TrySetQuestMember(heart, "RequiredAmount", 5);
-            TrySetQuestMember(heart, "RewardPrefab", "MoltenCore");
-            TrySetQuestMember(heart, "RewardAmount", 1);
         }
         /// <summary>
         /// Writes by name through reflection, trying a field first and then a property, including
@@ -75,33 +66,32 @@ namespace WelveNor.TownQuests
         }
         /// <summary>
         /// The first title match wins, compared as a case-insensitive substring, so a longer title
-        /// containing one of these phrases gets its text. The fixed strings do not read
-        /// RequiredAmount; changing an amount in the overrides needs the matching string changed
-        /// here too. Expects a non-null quest and Title.
+        /// containing one of these phrases gets its text. The amounts are the quest's own, so the
+        /// line follows its settings. Expects a non-null quest and Title.
         /// </summary>
         private static string BuildObjectiveText(TownQuest quest)
         {
-            if (quest.Title.IndexOf("Deer Hunter", StringComparison.OrdinalIgnoreCase) >= 0) return "Kill 10 Deers";
-            if (quest.Title.IndexOf("Flint Gatherer", StringComparison.OrdinalIgnoreCase) >= 0) return "Gather 25 Flint";
-            if (quest.Title.IndexOf("Berry Forager", StringComparison.OrdinalIgnoreCase) >= 0) return "Forage 50 Raspberry";
-            if (quest.Title.IndexOf("Corewood Cutter", StringComparison.OrdinalIgnoreCase) >= 0) return "Chop 60 Core Wood";
-            if (quest.Title.IndexOf("Thistle Forager", StringComparison.OrdinalIgnoreCase) >= 0) return "Forage 40 Thistles";
-            if (quest.Title.IndexOf("Troll Trouble", StringComparison.OrdinalIgnoreCase) >= 0) return "Kill 5 Trolls";
-            if (quest.Title.IndexOf("Chains of the Mire", StringComparison.OrdinalIgnoreCase) >= 0) return "Collect 10 Chains";
-            if (quest.Title.IndexOf("Ooze Exterminator", StringComparison.OrdinalIgnoreCase) >= 0) return "Kill 1 Oozer";
-            if (quest.Title.IndexOf("Abomination Slayer", StringComparison.OrdinalIgnoreCase) >= 0) return "Kill 5 Abominations";
-            if (quest.Title.IndexOf("Frozen Harvest", StringComparison.OrdinalIgnoreCase) >= 0) return "Collect 30 Freeze Glands";
-            if (quest.Title.IndexOf("Fangs in the Frost", StringComparison.OrdinalIgnoreCase) >= 0) return "Kill 3 Fenrings";
-            if (quest.Title.IndexOf("Stonebound Giants", StringComparison.OrdinalIgnoreCase) >= 0) return "Kill 2 Stone Golems";
-            if (quest.Title.IndexOf("Death From Above", StringComparison.OrdinalIgnoreCase) >= 0) return "Kill 10 Deathsquitos";
-            if (quest.Title.IndexOf("A Vile Hunt", StringComparison.OrdinalIgnoreCase) >= 0) return "Kill 1 Vile";
-            if (quest.Title.IndexOf("Goblin Slayer", StringComparison.OrdinalIgnoreCase) >= 0) return "Kill 30 Fulings";
-            if (quest.Title.IndexOf("Mistcap Forager", StringComparison.OrdinalIgnoreCase) >= 0) return "Forage 25 Magecaps + 25 Jotun Puffs";
-            if (quest.Title.IndexOf("Trophy in the Mist", StringComparison.OrdinalIgnoreCase) >= 0) return "Acquire 1 Gjall Trophy";
-            if (quest.Title.IndexOf("Soldier Breaker", StringComparison.OrdinalIgnoreCase) >= 0) return "Kill 6 Seeker Soldiers";
-            if (quest.Title.IndexOf("Serpent of the Red Sea", StringComparison.OrdinalIgnoreCase) >= 0) return "Kill 5 Bonemaw Serpents";
-            if (quest.Title.IndexOf("Spoils of the Fallen", StringComparison.OrdinalIgnoreCase) >= 0) return "Collect 1 Fallen Valkyrie Trophy";
-            if (quest.Title.IndexOf("Heart of the Morgen", StringComparison.OrdinalIgnoreCase) >= 0) return "Kill 5 Morgen";
+            if (quest.Title.IndexOf("Deer Hunter", StringComparison.OrdinalIgnoreCase) >= 0) return "Kill " + quest.RequiredAmount + " Deers";
+            if (quest.Title.IndexOf("Flint Gatherer", StringComparison.OrdinalIgnoreCase) >= 0) return "Gather " + quest.RequiredAmount + " Flint";
+            if (quest.Title.IndexOf("Berry Forager", StringComparison.OrdinalIgnoreCase) >= 0) return "Forage " + quest.RequiredAmount + " Raspberry";
+            if (quest.Title.IndexOf("Corewood Cutter", StringComparison.OrdinalIgnoreCase) >= 0) return "Chop " + quest.RequiredAmount + " Core Wood";
+            if (quest.Title.IndexOf("Thistle Forager", StringComparison.OrdinalIgnoreCase) >= 0) return "Forage " + quest.RequiredAmount + " Thistles";
+            if (quest.Title.IndexOf("Troll Trouble", StringComparison.OrdinalIgnoreCase) >= 0) return "Kill " + quest.RequiredAmount + " Trolls";
+            if (quest.Title.IndexOf("Chains of the Mire", StringComparison.OrdinalIgnoreCase) >= 0) return "Collect " + quest.RequiredAmount + " Chains";
+            if (quest.Title.IndexOf("Ooze Exterminator", StringComparison.OrdinalIgnoreCase) >= 0) return "Kill " + quest.RequiredAmount + " Oozer";
+            if (quest.Title.IndexOf("Abomination Slayer", StringComparison.OrdinalIgnoreCase) >= 0) return "Kill " + quest.RequiredAmount + " Abominations";
+            if (quest.Title.IndexOf("Frozen Harvest", StringComparison.OrdinalIgnoreCase) >= 0) return "Collect " + quest.RequiredAmount + " Freeze Glands";
+            if (quest.Title.IndexOf("Fangs in the Frost", StringComparison.OrdinalIgnoreCase) >= 0) return "Kill " + quest.RequiredAmount + " Fenrings";
+            if (quest.Title.IndexOf("Stonebound Giants", StringComparison.OrdinalIgnoreCase) >= 0) return "Kill " + quest.RequiredAmount + " Stone Golems";
+            if (quest.Title.IndexOf("Death From Above", StringComparison.OrdinalIgnoreCase) >= 0) return "Kill " + quest.RequiredAmount + " Deathsquitos";
+            if (quest.Title.IndexOf("A Vile Hunt", StringComparison.OrdinalIgnoreCase) >= 0) return "Kill " + quest.RequiredAmount + " Vile";
+            if (quest.Title.IndexOf("Goblin Slayer", StringComparison.OrdinalIgnoreCase) >= 0) return "Kill " + quest.RequiredAmount + " Fulings";
+            if (quest.Title.IndexOf("Mistcap Forager", StringComparison.OrdinalIgnoreCase) >= 0) return "Forage " + quest.RequiredAmount + " Magecaps + " + quest.SecondRequiredAmount + " Jotun Puffs";
+            if (quest.Title.IndexOf("Trophy in the Mist", StringComparison.OrdinalIgnoreCase) >= 0) return "Acquire " + quest.RequiredAmount + " Gjall Trophy";
+            if (quest.Title.IndexOf("Soldier Breaker", StringComparison.OrdinalIgnoreCase) >= 0) return "Kill " + quest.RequiredAmount + " Seeker Soldiers";
+            if (quest.Title.IndexOf("Serpent of the Red Sea", StringComparison.OrdinalIgnoreCase) >= 0) return "Kill " + quest.RequiredAmount + " Bonemaw Serpents";
+            if (quest.Title.IndexOf("Spoils of the Fallen", StringComparison.OrdinalIgnoreCase) >= 0) return "Collect " + quest.RequiredAmount + " Fallen Valkyrie Trophy";
+            if (quest.Title.IndexOf("Heart of the Morgen", StringComparison.OrdinalIgnoreCase) >= 0) return "Kill " + quest.RequiredAmount + " Morgen";
             string verb;
             switch (quest.Type)
             {

@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using System.Collections.Generic;
+using WelveNor.Registration;
 
 namespace WelveNor.TownQuests
 {
@@ -41,12 +42,14 @@ namespace WelveNor.TownQuests
         /// <summary>
         /// Builds the default board. Every quest goes through AddQuest, so one that fails IsValid,
         /// repeats a slot or ID, or goes past the cap is dropped without any log. If a block is
-        /// copied without changing boardSlot, the copy is dropped.
+        /// copied without changing boardSlot, the copy is dropped. A quest whose section in the
+        /// settings is disabled is left off; its amounts and reward come from that section, and the
+        /// literal stands only while the setting is not bound.
         /// </summary>
         private static void CreateDefaultQuests()
         {
             // ---------------- Meadows ----------------
-            AddQuest(
+            if (Config.DeerHunterEnabled?.Value ?? true) AddQuest(
                 new TownQuest(
                     questId: 
                         "town_meadows_deer_hunter",
@@ -64,13 +67,13 @@ namespace WelveNor.TownQuests
                         "Deer",
                         
                     requiredAmount: 
-                        10,
+                        Config.DeerHunterRequiredAmount?.Value ?? 10,
 
                     rewardPrefab: 
-                        "Coins",
+                        Config.DeerHunterRewardPrefab?.Value ?? "Coins",
 
                     rewardAmount: 
-                        60,
+                        Config.DeerHunterRewardAmount?.Value ?? 60,
 
                     boardSlot: 
                         0
@@ -79,7 +82,7 @@ namespace WelveNor.TownQuests
 
             // Gather quests count items entering the local player's inventory, so their target is
             // an item prefab name. Kill quests use the creature's prefab name instead.
-            AddQuest(
+            if (Config.FlintGathererEnabled?.Value ?? true) AddQuest(
                 new TownQuest(
                     questId: 
                         "town_meadows_flint_gatherer",
@@ -97,20 +100,20 @@ namespace WelveNor.TownQuests
                         "Flint",
                         
                     requiredAmount: 
-                        25,
+                        Config.FlintGathererRequiredAmount?.Value ?? 25,
 
                     rewardPrefab: 
-                        "Coins",
+                        Config.FlintGathererRewardPrefab?.Value ?? "Coins",
 
                     rewardAmount: 
-                        50,
+                        Config.FlintGathererRewardAmount?.Value ?? 50,
 
                     boardSlot: 
                         1
                 )
             );
 
-            AddQuest(
+            if (Config.BerryForagerEnabled?.Value ?? true) AddQuest(
                 new TownQuest(
                     questId: 
                         "town_meadows_berry_forager",
@@ -128,13 +131,13 @@ namespace WelveNor.TownQuests
                         "Raspberry",
 
                     requiredAmount: 
-                        50,
+                        Config.BerryForagerRequiredAmount?.Value ?? 50,
 
                     rewardPrefab: 
-                        "Coins",
+                        Config.BerryForagerRewardPrefab?.Value ?? "Coins",
 
                     rewardAmount: 
-                        40,
+                        Config.BerryForagerRewardAmount?.Value ?? 40,
 
                     boardSlot: 
                         2
@@ -142,7 +145,7 @@ namespace WelveNor.TownQuests
             );
 
             // ---------------- Black Forest ----------------
-            AddQuest(
+            if (Config.CorewoodCutterEnabled?.Value ?? true) AddQuest(
                 new TownQuest(
                     questId: 
                         "town_blackforest_corewood_cutter",
@@ -160,20 +163,20 @@ namespace WelveNor.TownQuests
                         "RoundLog",
                         
                     requiredAmount: 
-                        60,
+                        Config.CorewoodCutterRequiredAmount?.Value ?? 60,
 
                     rewardPrefab: 
-                        "CopperOre",
+                        Config.CorewoodCutterRewardPrefab?.Value ?? "CopperOre",
 
                     rewardAmount: 
-                        16,
+                        Config.CorewoodCutterRewardAmount?.Value ?? 16,
 
                     boardSlot: 
                         3
                 )
             );
 
-            AddQuest(
+            if (Config.ThistleForagerEnabled?.Value ?? true) AddQuest(
                 new TownQuest(
                     questId: 
                         "town_blackforest_thistle_forager",
@@ -191,13 +194,13 @@ namespace WelveNor.TownQuests
                         "Thistle",
                         
                     requiredAmount: 
-                        40,
+                        Config.ThistleForagerRequiredAmount?.Value ?? 40,
 
                     rewardPrefab: 
-                        "TinOre",
+                        Config.ThistleForagerRewardPrefab?.Value ?? "TinOre",
 
                     rewardAmount: 
-                        8,
+                        Config.ThistleForagerRewardAmount?.Value ?? 8,
 
                     boardSlot: 
                         4
@@ -205,7 +208,7 @@ namespace WelveNor.TownQuests
             );
 
             // Kill progress comes only from deaths that follow a player's hit within 30 seconds.
-            AddQuest(
+            if (Config.TrollTroubleEnabled?.Value ?? true) AddQuest(
                 new TownQuest(
                     questId: 
                         "town_blackforest_troll_trouble",
@@ -223,13 +226,13 @@ namespace WelveNor.TownQuests
                         "Troll",
                         
                     requiredAmount: 
-                        5,
+                        Config.TrollTroubleRequiredAmount?.Value ?? 5,
 
                     rewardPrefab: 
-                        "SurtlingCore",
+                        Config.TrollTroubleRewardPrefab?.Value ?? "SurtlingCore",
 
                     rewardAmount: 
-                        5,
+                        Config.TrollTroubleRewardAmount?.Value ?? 5,
 
                     boardSlot: 
                         5
@@ -237,7 +240,7 @@ namespace WelveNor.TownQuests
             );
 
             // ---------------- Swamps ---------------- 
-            AddQuest(
+            if (Config.ChainsOfTheMireEnabled?.Value ?? true) AddQuest(
                 new TownQuest(
                     questId: 
                         "town_swamps_chains_of_the_mire",
@@ -255,13 +258,13 @@ namespace WelveNor.TownQuests
                         "Chain",
                         
                     requiredAmount: 
-                        10,
+                        Config.ChainsOfTheMireRequiredAmount?.Value ?? 10,
 
                     rewardPrefab: 
-                        "WitheredBone",
+                        Config.ChainsOfTheMireRewardPrefab?.Value ?? "WitheredBone",
 
                     rewardAmount: 
-                        1,
+                        Config.ChainsOfTheMireRewardAmount?.Value ?? 1,
 
                     boardSlot: 
                         6
@@ -269,7 +272,7 @@ namespace WelveNor.TownQuests
             );
 
             // With requiredAmount 1, a single kill completes this quest.
-            AddQuest(
+            if (Config.OozeExterminatorEnabled?.Value ?? true) AddQuest(
                 new TownQuest(
                     questId: 
                         "town_swamps_ooze_exterminator",
@@ -287,20 +290,20 @@ namespace WelveNor.TownQuests
                         "BlobElite",
                         
                     requiredAmount: 
-                        1,
+                        Config.OozeExterminatorRequiredAmount?.Value ?? 1,
 
                     rewardPrefab: 
-                        "Guck",
+                        Config.OozeExterminatorRewardPrefab?.Value ?? "Guck",
 
                     rewardAmount: 
-                        10,
+                        Config.OozeExterminatorRewardAmount?.Value ?? 10,
 
                     boardSlot: 
                         7
                 )
             );
 
-            AddQuest(
+            if (Config.AbominationSlayerEnabled?.Value ?? true) AddQuest(
                 new TownQuest(
                     questId: 
                         "town_swamps_abomination_slayer",
@@ -318,13 +321,13 @@ namespace WelveNor.TownQuests
                         "Abomination",
                         
                     requiredAmount:
-                        5,
+                        Config.AbominationSlayerRequiredAmount?.Value ?? 5,
                         
                     rewardPrefab:
-                        "IronScrap",
+                        Config.AbominationSlayerRewardPrefab?.Value ?? "IronScrap",
                         
                     rewardAmount:
-                        10,
+                        Config.AbominationSlayerRewardAmount?.Value ?? 10,
                         
                     boardSlot:
                         8                    
@@ -332,7 +335,7 @@ namespace WelveNor.TownQuests
             );
                      
             // ---------------- Mountain ---------------- 
-            AddQuest(
+            if (Config.FrozenHarvestEnabled?.Value ?? true) AddQuest(
                 new TownQuest(
                     questId:
                         "town_mountain_frozen_harvest",
@@ -350,20 +353,20 @@ namespace WelveNor.TownQuests
                         "FreezeGland",
                         
                     requiredAmount:
-                        30,
+                        Config.FrozenHarvestRequiredAmount?.Value ?? 30,
                         
                     rewardPrefab:
-                        "JuteRed",
+                        Config.FrozenHarvestRewardPrefab?.Value ?? "JuteRed",
                         
                     rewardAmount:
-                        5,
+                        Config.FrozenHarvestRewardAmount?.Value ?? 5,
                         
                     boardSlot:
                         9)
                         
             );        
                 
-            AddQuest(
+            if (Config.FangsInTheFrostEnabled?.Value ?? true) AddQuest(
                 new TownQuest(
                     questId:
                         "town_mountain_fangs_in_the_frost",
@@ -381,20 +384,20 @@ namespace WelveNor.TownQuests
                         "Fenring",
                         
                     requiredAmount:
-                        3,
+                        Config.FangsInTheFrostRequiredAmount?.Value ?? 3,
                         
                     rewardPrefab:
-                        "WolfHairBundle",
+                        Config.FangsInTheFrostRewardPrefab?.Value ?? "WolfHairBundle",
                         
                     rewardAmount:
-                        6,
+                        Config.FangsInTheFrostRewardAmount?.Value ?? 6,
                         
                     boardSlot:
                         10)
                         
             );        
                 
-            AddQuest(
+            if (Config.StoneboundGiantsEnabled?.Value ?? true) AddQuest(
                 new TownQuest(
                     questId:
                         "town_mountain_stonebound_giants",
@@ -412,13 +415,13 @@ namespace WelveNor.TownQuests
                         "StoneGolem",
                         
                     requiredAmount:
-                        2,
+                        Config.StoneboundGiantsRequiredAmount?.Value ?? 2,
                         
                     rewardPrefab:
-                        "SilverOre",
+                        Config.StoneboundGiantsRewardPrefab?.Value ?? "SilverOre",
                         
                     rewardAmount:
-                        10,
+                        Config.StoneboundGiantsRewardAmount?.Value ?? 10,
                         
                     boardSlot:
                         11)
@@ -426,7 +429,7 @@ namespace WelveNor.TownQuests
             );        
             
             // ---------------- Plains ---------------- 
-            AddQuest(
+            if (Config.DeathFromAboveEnabled?.Value ?? true) AddQuest(
                 new TownQuest(
                     questId:
                         "town_plains_death_from_above",
@@ -444,13 +447,13 @@ namespace WelveNor.TownQuests
                         "Deathsquito",
                         
                     requiredAmount:
-                        10,
+                        Config.DeathFromAboveRequiredAmount?.Value ?? 10,
                         
                     rewardPrefab:
-                        "Tar",
+                        Config.DeathFromAboveRewardPrefab?.Value ?? "Tar",
                         
                     rewardAmount:
-                        10,
+                        Config.DeathFromAboveRewardAmount?.Value ?? 10,
                         
                     boardSlot:
                         12)
@@ -459,7 +462,7 @@ namespace WelveNor.TownQuests
                 
             // The description names the creature by its display name, but progress matches the
             // prefab name in targetPrefab, "Unbjorn".
-            AddQuest(
+            if (Config.AVileHuntEnabled?.Value ?? true) AddQuest(
                 new TownQuest(
                     questId:
                         "town_plains_a_vile_hunt",
@@ -477,13 +480,13 @@ namespace WelveNor.TownQuests
                         "Unbjorn",
                         
                     requiredAmount:
-                        1,
+                        Config.AVileHuntRequiredAmount?.Value ?? 1,
                         
                     rewardPrefab:
-                        "IronOre",
+                        Config.AVileHuntRewardPrefab?.Value ?? "IronOre",
                         
                     rewardAmount:
-                        10,
+                        Config.AVileHuntRewardAmount?.Value ?? 10,
                         
                     boardSlot:
                         13)
@@ -492,7 +495,7 @@ namespace WelveNor.TownQuests
                 
             // The ID need not match the title, since AddQuest checks only the ID for duplicates.
             // The target lists three prefab names separated by '|'.
-            AddQuest(
+            if (Config.BerserkerHuntEnabled?.Value ?? true) AddQuest(
                 new TownQuest(
                     questId:
                         "town_plains_berserker_hunt",
@@ -510,13 +513,13 @@ namespace WelveNor.TownQuests
                         "Goblin|GoblinBrute|GoblinShaman",
                         
                     requiredAmount:
-                        30,
+                        Config.BerserkerHuntRequiredAmount?.Value ?? 30,
                         
                     rewardPrefab:
-                        "GoblinTotem",
+                        Config.BerserkerHuntRewardPrefab?.Value ?? "GoblinTotem",
                         
                     rewardAmount:
-                        1,
+                        Config.BerserkerHuntRewardAmount?.Value ?? 1,
                         
                     boardSlot:
                         14)
@@ -524,7 +527,7 @@ namespace WelveNor.TownQuests
             );    
             
             // ---------------- Mistlands ---------------- 
-            AddQuest(
+            if (Config.MistcapForagerEnabled?.Value ?? true) AddQuest(
                 new TownQuest(
                     questId:
                         "town_mistlands_mistcap_forager",
@@ -542,19 +545,19 @@ namespace WelveNor.TownQuests
                         "MushroomMagecap",
                         
                     requiredAmount:
-                        25,
+                        Config.MistcapForagerRequiredAmount?.Value ?? 25,
                         
                     secondTargetPrefab:
                         "MushroomJotunPuffs",
                         
                     secondRequiredAmount:
-                        25,
+                        Config.MistcapForagerSecondRequiredAmount?.Value ?? 25,
                         
                     rewardPrefab:
-                        "RoyalJelly",
+                        Config.MistcapForagerRewardPrefab?.Value ?? "RoyalJelly",
                         
                     rewardAmount:
-                        10,
+                        Config.MistcapForagerRewardAmount?.Value ?? 10,
                         
                     boardSlot:
                         15)
@@ -563,7 +566,7 @@ namespace WelveNor.TownQuests
                 
             // With requiredAmount 1, one TrophyGjall landing in the player's inventory completes
             // this Gather quest.
-            AddQuest(
+            if (Config.TrophyInTheMistEnabled?.Value ?? true) AddQuest(
                 new TownQuest(
                     questId:
                         "town_mistlands_trophy_in_the_mist",
@@ -581,20 +584,20 @@ namespace WelveNor.TownQuests
                         "TrophyGjall",
                         
                     requiredAmount:
-                        1,
+                        Config.TrophyInTheMistRequiredAmount?.Value ?? 1,
                         
                     rewardPrefab:
-                        "BlackCore",
+                        Config.TrophyInTheMistRewardPrefab?.Value ?? "BlackCore",
                         
                     rewardAmount:
-                        2,
+                        Config.TrophyInTheMistRewardAmount?.Value ?? 2,
                         
                     boardSlot:
                         16)
                         
             );        
                 
-            AddQuest(
+            if (Config.SoldierBreakerEnabled?.Value ?? true) AddQuest(
                 new TownQuest(
                     questId:
                         "town_mistlands_soldier_breaker",
@@ -612,13 +615,13 @@ namespace WelveNor.TownQuests
                         "SeekerBrute",
                         
                     requiredAmount:
-                        6,
+                        Config.SoldierBreakerRequiredAmount?.Value ?? 6,
                         
                     rewardPrefab:
-                        "TrophySeekerBrute",
+                        Config.SoldierBreakerRewardPrefab?.Value ?? "TrophySeekerBrute",
                         
                     rewardAmount:
-                        1,
+                        Config.SoldierBreakerRewardAmount?.Value ?? 1,
                         
                     boardSlot:
                         17)
@@ -626,7 +629,7 @@ namespace WelveNor.TownQuests
             );        
             
             // ---------------- Ashlands ---------------- 
-            AddQuest(
+            if (Config.SerpentOfTheRedSeaEnabled?.Value ?? true) AddQuest(
                 new TownQuest(
                     questId:
                         "town_ashlands_serpent_of_the_red_sea",
@@ -644,20 +647,20 @@ namespace WelveNor.TownQuests
                         "BonemawSerpent",
                         
                     requiredAmount:
-                        5,
+                        Config.SerpentOfTheRedSeaRequiredAmount?.Value ?? 5,
                         
                     rewardPrefab:
-                        "BellFragment",
+                        Config.SerpentOfTheRedSeaRewardPrefab?.Value ?? "BellFragment",
                         
                     rewardAmount:
-                        1,
+                        Config.SerpentOfTheRedSeaRewardAmount?.Value ?? 1,
                         
                     boardSlot:
                         18)
                         
             );        
                 
-            AddQuest(
+            if (Config.SpoilsOfTheFallenEnabled?.Value ?? true) AddQuest(
                 new TownQuest(
                     questId:
                         "town_ashlands_spoils_of_the_fallen",
@@ -675,13 +678,13 @@ namespace WelveNor.TownQuests
                         "TrophyFallenValkyrie",
                         
                     requiredAmount:
-                        1,
+                        Config.SpoilsOfTheFallenRequiredAmount?.Value ?? 1,
                         
                     rewardPrefab:
-                        "GemstoneBlue",
+                        Config.SpoilsOfTheFallenRewardPrefab?.Value ?? "GemstoneBlue",
                         
                     rewardAmount:
-                        1,
+                        Config.SpoilsOfTheFallenRewardAmount?.Value ?? 1,
                         
                     boardSlot:
                         19)
@@ -689,7 +692,7 @@ namespace WelveNor.TownQuests
             );        
                 
             // Slot 20 is the last default slot. Any new quest needs an unused slot from 21 to 23.
-            AddQuest(
+            if (Config.HeartOfTheMorgenEnabled?.Value ?? true) AddQuest(
                 new TownQuest(
                     questId:
                         "town_ashlands_heart_of_the_morgen",
@@ -707,13 +710,13 @@ namespace WelveNor.TownQuests
                         "Morgen",
                         
                     requiredAmount:
-                        5,
+                        Config.HeartOfTheMorgenRequiredAmount?.Value ?? 5,
                         
                     rewardPrefab:
-                        "MoltenCore",
+                        Config.HeartOfTheMorgenRewardPrefab?.Value ?? "MoltenCore",
                         
                     rewardAmount:
-                        1,
+                        Config.HeartOfTheMorgenRewardAmount?.Value ?? 1,
                         
                     boardSlot:
                         20)
