@@ -2,7 +2,9 @@
 // tests in one collection without parallelization (the plug-in keeps static state).
 using System;
 using System.IO;
+using System.Reflection;
 using WelveNor.Host;
+using WelveNor.TownQuests;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -18,6 +20,10 @@ namespace WelveNor.Tests
         public Game(string? configPath = null)
         {
             ConfigPath = configPath ?? Path.Combine(Path.GetTempPath(), "welvenor-test-" + Guid.NewGuid().ToString("N"));
+            // A game starts the plug-in once per process; tests start it again and again, so the
+            // quest settings' once-only hook and quest list are cleared for each start.
+            typeof(TownQuestConfigRefresh).GetField("_registered", BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, false);
+            typeof(TownQuestManager).GetField("_initialized", BindingFlags.NonPublic | BindingFlags.Static)!.SetValue(null, false);
             Host = new Session(Output);
             Host.Start(ConfigPath);
         }
