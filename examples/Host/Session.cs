@@ -138,7 +138,8 @@ namespace WelveNor.Host
                 if (target == null) { _out.WriteLine($"No {a[1]} here"); return; }
                 Hoverable hoverable = target.GetComponentInParent<Hoverable>();
                 if (hoverable != null) _out.WriteLine("  " + Plain(hoverable.GetHoverText()));
-                _out.WriteLine(Player.m_localPlayer.Interact(target, false, false) ? $"Used {a[1]}" : "Nothing happens");
+                Player.m_localPlayer.Interact(target, false, false);
+                _out.WriteLine($"Used {a[1]}   (`show` prints what opened)");
             });
             Verb("click", "click <label>   (clicks a visible button by its text or object name)", a =>
             {
