@@ -118,6 +118,12 @@ namespace WelveNor.Host
                 Input.Press(Enum.Parse<KeyCode>(a[1], true));
                 Frames.Run(1, 0.1f);
             });
+            Verb("character", "character <name> <id>   (the local player leaves the world; that character enters it)", a => Enter(a[1], long.Parse(a[2])));
+            Verb("world", "world <uid>   (the local player leaves and enters the world with that id)", a =>
+            {
+                ZNet.m_worldUid = long.Parse(a[1]);
+                Enter(Player.m_localPlayer.m_playerName, Player.m_localPlayer.m_playerID);
+            });
             Verb("show", "show   (the texts of the open UI, then the messages since the last look)", _ =>
             {
                 foreach (Canvas canvas in UnityEngine.Object.FindObjectsByType<Canvas>(FindObjectsSortMode.None))
@@ -130,11 +136,36 @@ namespace WelveNor.Host
 
         private const long ServerUid = 1;
         private readonly Dictionary<long, List<long>> _peersOf = new();
+        private readonly Dictionary<long, Player> _playerOf = new();
+
+        /// <summary>
+        /// The local player leaves and the character enters the world, as when the game spawns the
+        /// player from the chosen profile; the same character keeps its inventory.
+        /// </summary>
+        private void Enter(string name, long id)
+        {
+            Player left = Player.m_localPlayer;
+            Player.m_localPlayer = SpawnPlayer(name, id);
+            if (left.m_playerName == name && left.m_playerID == id) Player.m_localPlayer.m_inventory = left.m_inventory;
+            UnityEngine.Object.Destroy(left.gameObject);
+            Frames.Run(3, 0.1f);
+            _out.WriteLine($"{name} ({id}) entered world {ZNet.m_worldUid}");
+        }
+
+        private static Player SpawnPlayer(string name, long id)
+        {
+            Player player = UnityEngine.Object.Instantiate(ZNetScene.instance.GetPrefab("Player"), Vector3.zero, Quaternion.identity).GetComponent<Player>();
+            player.m_playerName = name;
+            player.m_playerID = id;
+            return player;
+        }
 
         /// <summary>
         /// The plug-in's settings are one set per process, so the host acting as another peer swaps
         /// that peer's state in: its peer id, role and peers, and its own config file, which BepInEx
         /// then reads again. Each peer's file is kept beside the plug-in's as peer&lt;n&gt;.cfg.
+        /// Each peer is a game with its own local player (a new peer's character has the peer's id);
+        /// the others' players stay in the world as remote ones.
         /// </summary>
         private void ActAs(long uid, bool server)
         {
@@ -142,6 +173,8 @@ namespace WelveNor.Host
             Plugin.Config.Save();
             File.Copy(ConfigFile, PeerFile(ZNet.m_localUid), true);
             _peersOf[ZNet.m_localUid] = ZNet.m_peerIDs.ToList();
+            _playerOf[ZNet.m_localUid] = Player.m_localPlayer;
+            Player.m_localPlayer = _playerOf.GetValueOrDefault(uid) ?? SpawnPlayer("Player", uid);
             ZNet.m_localUid = uid;
             ZNet.instance.m_isServer = server;
             ZNet.m_peerIDs.Clear();
@@ -194,8 +227,7 @@ namespace WelveNor.Host
             MessageHud.instance.gameObject.AddComponent<Hud>();
             new GameObject("Menu").AddComponent<Menu>();
             new GameObject("Main Camera").AddComponent<GameCamera>();
-            GameObject player = UnityEngine.Object.Instantiate(ZNetScene.instance.GetPrefab("Player"), Vector3.zero, Quaternion.identity);
-            Player.m_localPlayer = player.GetComponent<Player>();
+            Player.m_localPlayer = SpawnPlayer("Player", 0);
             Frames.Run(1, 0.1f);
         }
 

@@ -1,4 +1,6 @@
+using System;
 using WelveNor.Registration;
+using WelveNor.TownQuests;
 using Xunit;
 
 namespace WelveNor.Tests
@@ -45,6 +47,22 @@ namespace WelveNor.Tests
 
             game.Run("leave");
             Assert.Equal(5, Config.QuestResetVersion.Value);
+        }
+
+        [Fact]
+        public void AJoiningClientGetsTheServersHigherResetVersionAndItsQuestProgressIsReset()
+        {
+            var game = new Game();
+            ZNet.m_worldUid = DateTime.UtcNow.Ticks;
+            game.Run("client 2", SetResetVersion + "1", "place Toski_campNoTree", "interact Golden_Dragon_Selririo", "click \"Deer Hunter\"",
+                "server", SetResetVersion + "3", "join 2", "show");
+            Assert.True(TownQuestPlayerManager.IsAccepted("town_meadows_deer_hunter"));
+
+            int joined = game.Output.ToString().Length;
+            game.Run("frames 3", "show");
+            Assert.Equal(3, Config.QuestResetVersion.Value);
+            Assert.False(TownQuestPlayerManager.IsAccepted("town_meadows_deer_hunter"));
+            Assert.Contains("Message Center: Quest Board progress has been reset.", game.Output.ToString().Substring(joined));
         }
 
         [Fact]

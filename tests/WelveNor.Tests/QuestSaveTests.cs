@@ -1,0 +1,56 @@
+using System;
+using System.IO;
+using System.Reflection;
+using WelveNor.TownQuests;
+using Xunit;
+
+namespace WelveNor.Tests
+{
+    public class QuestSaveTests
+    {
+        private const string DeerHunter = "town_meadows_deer_hunter";
+        private const string FlintGatherer = "town_meadows_flint_gatherer";
+
+        /// <summary>In a world of its own, Ann (id 7) cancels Deer Hunter (a cooldown), accepts Flint Gatherer and picks up 3 flint.</summary>
+        private static Game AnnWithAQuestAndACooldown(long world, string? configPath = null)
+        {
+            var game = new Game(configPath);
+            game.Run($"world {world}", "character Ann 7", "place Toski_campNoTree", "interact Golden_Dragon_Selririo", "click \"Deer Hunter\"",
+                "click \"CANCEL MISSION\"", "click \"YES, CANCEL\"", "click \"Flint Gatherer\"", "give Flint 3", "click X", "show");
+            return game;
+        }
+
+        [Fact]
+        public void InTheNextRunTheCharactersQuestCountAndCooldownAreBackButNotForAnotherCharacter()
+        {
+            long world = DateTime.UtcNow.Ticks;
+            var next = new Game(AnnWithAQuestAndACooldown(world).ConfigPath);
+            next.Run($"world {world}", "character Bob 8");
+            Assert.False(TownQuestPlayerManager.IsAccepted(FlintGatherer));
+            Assert.Equal(0, TownQuestPersistence.GetCooldownRemaining(DeerHunter));
+
+            next.Run("character Ann 7");
+            Assert.True(TownQuestPlayerManager.IsAccepted(FlintGatherer));
+            Assert.Equal(3, TownQuestPlayerManager.GetProgress(FlintGatherer).CurrentAmount);
+            Assert.InRange(TownQuestPersistence.GetCooldownRemaining(DeerHunter), 23 * 3600, 24 * 3600);
+        }
+
+        [Fact]
+        public void RaisingTheResetVersionClearsTheQuestsAndCooldownsAndSavesTheNewVersion()
+        {
+            long world = DateTime.UtcNow.Ticks;
+            Game game = AnnWithAQuestAndACooldown(world);
+            game.Run("set \"10 - Quest Board - General\" \"03 - Quest Reset Version\" 2", "frames 3", "show");
+            Assert.Contains("Message Center: Quest Board progress has been reset.", game.Output.ToString());
+            Assert.False(TownQuestPlayerManager.IsAccepted(FlintGatherer));
+            Assert.Equal(0, TownQuestPersistence.GetCooldownRemaining(DeerHunter));
+
+            // The save folder is fixed at its first use in a process: here, in the first test's config folder.
+            var folder = (string)typeof(TownQuestPersistence).GetField("SaveDirectory", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!;
+            string saved = File.ReadAllText(Path.Combine(folder, $"Ann_7_World_{world}.tqsave"));
+            Assert.Contains("RESETVERSION|2", saved);
+            Assert.DoesNotContain("PROGRESS|", saved);
+            Assert.DoesNotContain("COOLDOWN|", saved);
+        }
+    }
+}
