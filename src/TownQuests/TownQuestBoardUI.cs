@@ -129,6 +129,9 @@ namespace WelveNor.TownQuests
             ResetQuestBoardAttackInputs();
             Input.ResetInputAxes();
 
+            // The page is laid out again, so a biome locked or unlocked while the board was closed
+            // (a reset, a trophy, another character) shows as it now is.
+            RebuildQuestLayout();
             Refresh();
         }
 

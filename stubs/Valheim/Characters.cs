@@ -39,6 +39,13 @@ public class Humanoid : Character
 {
     public Inventory m_inventory = new Inventory("Inventory", null, 8, 4);
 
+    /// <summary>Each copy of a prefab gets an inventory of its own: Instantiate would share the prefab's.</summary>
+    protected override void Awake()
+    {
+        base.Awake();
+        m_inventory = new Inventory("Inventory", null, 8, 4);
+    }
+
     public Inventory GetInventory() => m_inventory;
 }
 

@@ -52,5 +52,21 @@ namespace WelveNor.Tests
             Assert.DoesNotContain("PROGRESS|", saved);
             Assert.DoesNotContain("COOLDOWN|", saved);
         }
+
+        [Fact]
+        public void TheBoardLeftOnABiomeAnotherCharacterUnlockedReopensLockedForThisOne()
+        {
+            var game = new Game();
+            game.Run($"world {DateTime.UtcNow.Ticks}", "character Ann 7", "give TrophyEikthyr 1", "frames 3", "place Toski_campNoTree",
+                "interact Golden_Dragon_Selririo", "click \">\"", "show", "click X", "character Bob 8");
+            Assert.Contains("Corewood Cutter", game.Output.ToString());
+
+            int bob = game.Output.ToString().Length;
+            game.Run("interact Golden_Dragon_Selririo", "show");
+            Assert.Contains("DEFEAT EIKTHYR", game.Output.ToString().Substring(bob));
+            Assert.DoesNotContain("Corewood Cutter", game.Output.ToString().Substring(bob));
+            // The board keeps its page for the next opening, also in the next test's world.
+            game.Run("click \"<\"");
+        }
     }
 }
