@@ -113,10 +113,37 @@ namespace WelveNor.Host
                 _out.WriteLine(button.IsInteractable() ? $"Clicked {label}" : $"{label} can't be clicked now");
                 button.OnPointerClick(new PointerEventData());
             });
-            Verb("key", "key <KeyCode>   (presses a key, e.g. Escape or Mouse0, and runs a frame)", a =>
+            Verb("key", "key <KeyCode>...   (presses keys together, e.g. Escape, or LeftAlt Mouse2, and runs a frame)", a =>
             {
-                Input.Press(Enum.Parse<KeyCode>(a[1], true));
+                foreach (string key in a.Skip(1)) Input.Press(Enum.Parse<KeyCode>(key, true));
                 Frames.Run(1, 0.1f);
+            });
+            Verb("kill", "kill <prefab>   (the player hits the spawned creature, a frame between hits, until its health is gone)", a =>
+            {
+                Character? target = (GameObject.Find(a[1] + "(Clone)") ?? GameObject.Find(a[1]))?.GetComponent<Character>();
+                if (target == null || target.IsPlayer()) { _out.WriteLine($"No {a[1]} here"); return; }
+                long owner = target.m_nview.GetZDO().GetOwner();
+                int hits = Mathf.CeilToInt(target.GetHealth() / PlayerHitDamage);
+                for (int i = 0; i < hits; i++)
+                {
+                    target.Damage(new HitData { m_damage = PlayerHitDamage, m_attacker = Player.m_localPlayer.m_nview.GetZDO().m_uid });
+                    Frames.Run(1, 0.1f);
+                }
+                _out.WriteLine(target == null ? $"Killed {a[1]} with {hits} hits" : $"Hit {a[1]} {hits} times; its owner, peer {owner}, takes the hits");
+            });
+            Verb("player", "player <n>   (the host acts as peer n and its player, peer 1 being the server; peer n's player appears the first time, with player id n)", a =>
+            {
+                long uid = long.Parse(a[1]);
+                Player? player = Player.GetAllPlayers().FirstOrDefault(p => p.m_nview.GetZDO().GetOwner() == uid);
+                if (player == null)
+                {
+                    player = UnityEngine.Object.Instantiate(ZNetScene.instance.GetPrefab("Player"), Player.m_localPlayer.transform.position + Vector3.right * 2, Quaternion.identity).GetComponent<Player>();
+                    player.m_nview.GetZDO().SetOwner(uid);
+                    player.m_playerID = uid;
+                }
+                ActAs(uid, uid == ServerUid);
+                Player.m_localPlayer = player;
+                _out.WriteLine($"Playing as peer {uid}'s player, id {player.GetPlayerID()}");
             });
             Verb("show", "show   (the texts of the open UI, then the messages since the last look)", _ =>
             {
@@ -129,6 +156,7 @@ namespace WelveNor.Host
         }
 
         private const long ServerUid = 1;
+        private const float PlayerHitDamage = 4f;
         private readonly Dictionary<long, List<long>> _peersOf = new();
 
         /// <summary>

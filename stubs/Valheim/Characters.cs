@@ -39,6 +39,16 @@ public class Humanoid : Character
 {
     public Inventory m_inventory = new Inventory("Inventory", null, 8, 4);
 
+    /// <summary>
+    /// Each character has an inventory of its own: Unity gives every instance a field that is not
+    /// serialized fresh, where the stand-in's Instantiate would share the prefab's.
+    /// </summary>
+    protected override void Awake()
+    {
+        base.Awake();
+        m_inventory = new Inventory("Inventory", null, 8, 4);
+    }
+
     public Inventory GetInventory() => m_inventory;
 }
 

@@ -1,5 +1,5 @@
 // Stand-in for the game's damage: HitData (the damage and who dealt it) and the character's
-// damage call and death.
+// damage call (taken by the character's owner) and death.
 using System.Runtime.CompilerServices;
 using UnityEngine;
 
@@ -24,6 +24,32 @@ public partial class Character
         if (m_health <= 0f) OnDeath();
     }
 
+    /// <summary>
+    /// The dead character leaves the world in the next frame run: Unity destroys an object only
+    /// after the current update, so the code running on the death still sees it.
+    /// </summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
-    protected void OnDeath() => Destroy(gameObject);
+    protected void OnDeath() => Invoke(nameof(RemoveDead), 0f);
+
+    private void RemoveDead() => Destroy(gameObject);
+
+    /// <summary>
+    /// Deals a hit: the peer that owns the character takes it in RPC_Damage, at once when that is
+    /// this peer, else through a routed call that peer receives.
+    /// </summary>
+    public void Damage(HitData hit)
+    {
+        long owner = m_nview.GetZDO().GetOwner();
+        if (owner == ZNet.GetUID())
+        {
+            RPC_Damage(owner, hit);
+            return;
+        }
+        ZRoutedRpc.instance.Register<ZDOID, float, ZDOID>("RPC_Damage", RPC_RoutedDamage);
+        ZRoutedRpc.instance.InvokeRoutedRPC(owner, "RPC_Damage", m_nview.GetZDO().m_uid, hit.m_damage, hit.m_attacker);
+    }
+
+    private static void RPC_RoutedDamage(long sender, ZDOID target, float damage, ZDOID attacker) =>
+        s_characters.Find(c => c.m_nview != null && c.m_nview.IsValid() && c.m_nview.GetZDO().m_uid == target)
+            ?.RPC_Damage(sender, new HitData { m_damage = damage, m_attacker = attacker });
 }

@@ -36,6 +36,7 @@ public class Localization
         { "inventory_full", "Inventory full" },
         { "msg_missingrequirement", "Missing requirement" },
         { "item_coins", "Coins" },
+        { "item_flint", "Flint" },
     };
 
     public void AddWord(string key, string value) => m_translations[key] = value;
