@@ -1,0 +1,112 @@
+using System;
+using UnityEngine;
+using WelveNor.TownQuests;
+using Xunit;
+
+namespace WelveNor.Tests
+{
+    public class QuestProgressTests
+    {
+        private const string DeerHunter = "town_meadows_deer_hunter";
+        private const string FlintGatherer = "town_meadows_flint_gatherer";
+
+        /// <summary>
+        /// Starts the game in a world of its own, with a player id the kill credit can name, and
+        /// places a Toski camp with the board's dragon.
+        /// </summary>
+        private static Game NewWorld()
+        {
+            var game = new Game();
+            ZNet.m_worldUid = DateTime.UtcNow.Ticks;
+            Player.m_localPlayer.m_playerID = 1;
+            game.Run("place Toski_campNoTree");
+            return game;
+        }
+
+        private static Inventory Inventory => Player.m_localPlayer.GetInventory();
+
+        private static int Kills() => TownQuestPlayerManager.GetProgress(DeerHunter).CurrentAmount;
+
+        [Fact]
+        public void Picking25FlintCompletesFlintGathererAndClaimingTakesTheFlintForTheCoins()
+        {
+            Game game = NewWorld();
+            game.Run("interact Golden_Dragon_Selririo", "click \"Flint Gatherer\"", "give Flint 25", "click OVERVIEW", "click \"CLAIM REWARD\"", "show");
+
+            string shown = game.Output.ToString();
+            Assert.Contains("Message Center: Quest Complete: Flint Gatherer", shown);
+            Assert.NotNull(GameObject.Find("fx_tombstone_questfinisygg(Clone)"));
+            Assert.Contains("Message Center: Received 50x Coins", shown);
+            Assert.NotNull(GameObject.Find("sfx_coins_pile_destroyed(Clone)"));
+            Assert.Equal(0, Inventory.CountItems("$item_flint"));
+            Assert.Equal(50, Inventory.CountItems("$item_coins"));
+            Assert.True(TownQuestPlayerManager.GetProgress(FlintGatherer).RewardClaimed);
+        }
+
+        [Fact]
+        public void ClaimingAGatherQuestWithoutItsItemsIsRefusedAndTakesNothing()
+        {
+            Game game = NewWorld();
+            game.Run("interact Golden_Dragon_Selririo", "click \"Flint Gatherer\"", "give Flint 25");
+            Inventory.RemoveItem("$item_flint", 5);
+            game.Run("click OVERVIEW", "click \"CLAIM REWARD\"", "show");
+
+            Assert.Contains("Message Center: You need 25x Flint to turn in this quest", game.Output.ToString());
+            Assert.Equal(20, Inventory.CountItems("$item_flint"));
+            Assert.Equal(0, Inventory.CountItems("$item_coins"));
+            Assert.True(TownQuestPlayerManager.CanClaim(FlintGatherer));
+        }
+
+        [Fact]
+        public void ADeerKilledByThePlayerCountsButNotOneDying31SecondsAfterThePlayersLastHit()
+        {
+            Game game = NewWorld();
+            game.Run("interact Golden_Dragon_Selririo", "click \"Deer Hunter\"", "click X", "spawn Deer", "kill Deer");
+            Assert.Equal(1, Kills());
+
+            game.Run("spawn Deer");
+            Character deer = GameObject.Find("Deer(Clone)").GetComponent<Character>();
+            deer.Damage(new HitData { m_damage = 1f, m_attacker = Player.m_localPlayer.m_nview.GetZDO().m_uid });
+            Frames.Seconds(31f);
+            deer.Damage(new HitData { m_damage = 100f });
+            game.Run("frames 1");
+
+            Assert.True(deer == null);
+            Assert.Equal(1, Kills());
+        }
+
+        [Fact]
+        public void AKillCreditedToThePlayerOfAnotherPeerReachesThatPeerAndCountsForThatPlayerOnly()
+        {
+            Game game = NewWorld();
+            game.Run("interact Golden_Dragon_Selririo", "click \"Deer Hunter\"", "click X",
+                "player 2", "interact Golden_Dragon_Selririo", "click \"Deer Hunter\"", "click X",
+                "player 1", "spawn Deer", "player 2", "kill Deer", "player 1", "frames 1");
+            Assert.Equal(0, Kills());
+
+            game.Run("player 2");
+            Assert.Equal(0, Kills());
+            game.Run("frames 1", "show");
+            Assert.Equal(1, Kills());
+            Assert.Contains("Deer Hunter / Kill 10 Deers (1/10)", game.Output.ToString());
+
+            game.Run("player 1");
+            Assert.Equal(0, Kills());
+        }
+
+        [Fact]
+        public void TrophyEikthyrInTheInventoryUnlocksTheBlackForestPageForGood()
+        {
+            Game game = NewWorld();
+            game.Run("give TrophyEikthyr 1", "frames 3");
+            Inventory.RemoveAll();
+            game.Run("frames 3", "interact Golden_Dragon_Selririo", "click OVERVIEW", "show");
+
+            string shown = game.Output.ToString();
+            Assert.Contains("Message Center: Quest Board Unlocked\nBlack Forest", shown);
+            Assert.Contains("  Corewood Cutter" + Environment.NewLine, shown);
+            Assert.DoesNotContain("DEFEAT EIKTHYR", shown);
+            Assert.Contains("DEFEAT THE ELDER", shown);
+        }
+    }
+}
