@@ -39,6 +39,10 @@ namespace WelveNor
 
             new Harmony(GUID).PatchAll();
             TownQuests.TownQuestConfigRefresh.Register();
+
+            Patches.LogFilter.Initialize();
+            Shaders.VanillaShaders.RegisterAssetBundle("welvenor");
+            Shaders.VanillaShaders.InitLogFilter();
         }
 
         /// <summary>

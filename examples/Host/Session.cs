@@ -7,6 +7,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using BepInEx;
 using HarmonyLib;
+using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -69,6 +70,43 @@ namespace WelveNor.Host
                         $"count {l.m_quantity}{(l.m_unique ? ", unique" : "")}{(l.m_prioritized ? ", prioritized" : "")}, map icon {(l.m_icon != null ? l.m_icon.name : "none")}");
             });
             Verb("messages", "messages   (the messages shown to the player since the last look)", _ => PrintMessages());
+            Verb("setkey", "setkey <key>   (sets a world global key)", a => ZoneSystem.instance.SetGlobalKey(a[1]));
+            Verb("select", "select <row>   (clicks a row of the open store, from 1)", a =>
+            {
+                int row = int.Parse(a[1]);
+                if (row < 1 || row > StoreGui.instance.m_listRoot.childCount) { _out.WriteLine($"No row {row}"); return; }
+                StoreGui.instance.m_listRoot.GetChild(row - 1).GetComponent<Button>().onClick.Invoke();
+            });
+            Verb("goto", "goto <object> | goto <x> <y> <z>   (moves the player there, runs a frame)", a =>
+            {
+                Player.m_localPlayer.transform.position = a.Length > 2
+                    ? new Vector3(float.Parse(a[1]), float.Parse(a[2]), float.Parse(a[3]))
+                    : (FindSpawned(a[1]) ?? throw new KeyNotFoundException()).transform.position;
+                Frames.Run(1, 0.1f);
+                _out.WriteLine($"Player at {Player.m_localPlayer.transform.position}");
+            });
+            Verb("music", "music   (what the game's music manager plays)", _ =>
+            {
+                MusicMan music = MusicMan.instance;
+                string playing = music.m_musicSource.isPlaying ? "playing" : "stopped";
+                _out.WriteLine($"  Music {music.m_currentMusic?.m_name ?? "none"}, {playing}, queued {music.m_queuedMusic?.m_name ?? "none"}, group {music.m_musicSource.outputAudioMixerGroup?.name ?? "none"}");
+            });
+            Verb("sounds", "sounds <object>   (a spawned object's audio sources and their mixer groups)", a =>
+            {
+                foreach (AudioSource source in (FindSpawned(a[1]) ?? throw new KeyNotFoundException()).GetComponentsInChildren<AudioSource>(true))
+                    _out.WriteLine($"  Sound {source.name}: group {source.outputAudioMixerGroup?.name ?? "none"}, {(source.isPlaying ? "playing" : "stopped")}");
+            });
+            Verb("materials", "materials <object>   (a spawned object's materials and shaders)", a =>
+            {
+                foreach (Renderer renderer in (FindSpawned(a[1]) ?? throw new KeyNotFoundException()).GetComponentsInChildren<Renderer>(true))
+                    foreach (Material material in renderer.sharedMaterials)
+                        _out.WriteLine($"  Material {renderer.name}: {material.name}, shader {material.shader.name} ({(material.shader.isSupported && material.shader.passCount > 0 ? "working" : "stub")})");
+            });
+            Verb("log", "log   (the log lines written since the last look)", _ =>
+            {
+                foreach (string line in _log.Skip(_logShown).ToList()) _out.WriteLine("  Log " + line);
+                _logShown = _log.Count;
+            });
             Verb("server", "server   (the host acts as the server, peer 1)", _ => ActAs(ServerUid, true));
             Verb("client", "client <n>   (the host acts as the client peer n, with its own settings)", a => ActAs(long.Parse(a[1]), false));
             Verb("join", "join <n>   (peer n joins the server; the host then acts as that client)", a =>
@@ -151,8 +189,10 @@ namespace WelveNor.Host
                     foreach (Text text in canvas.GetComponentsInChildren<Text>())
                         if (text.enabled && text.color.a > 0f && Plain(text.text).Trim().Length > 0) _out.WriteLine("  " + Plain(text.text));
                 if (Menu.IsVisible()) _out.WriteLine("  (the game's menu is open)");
+                if (StoreGui.instance != null && StoreGui.instance.m_rootPanel.activeSelf) PrintStore(StoreGui.instance);
                 PrintMessages();
             });
+            BepInEx.Logging.Logger.LineWritten += _log.Add;
         }
 
         private const long ServerUid = 1;
@@ -185,7 +225,32 @@ namespace WelveNor.Host
         /// <summary>A text as the player reads it: rich-text tags left out, lines joined with " / ".</summary>
         private static string Plain(string text) => Regex.Replace(text ?? "", "<[^>]*>", "").Replace("\n", " / ");
 
+        private readonly List<string> _log = new();
+        private int _logShown;
+
+        /// <summary>The latest spawned (live, non-asset) object of a prefab name.</summary>
+        private static GameObject? FindSpawned(string name) =>
+            UnityEngine.Object.FindObjectsByType<GameObject>(FindObjectsInactive.Include, FindObjectsSortMode.None)
+                .LastOrDefault(g => g.transform.parent == null && Utils.GetPrefabName(g) == name);
+
         private int _messagesShown;
+
+        private void PrintStore(StoreGui store)
+        {
+            string Icon(Transform t) => t.Find("coin icon").GetComponent<Image>().sprite?.name ?? "";
+            _out.WriteLine($"Store of {Localization.instance.Localize(store.m_trader.m_name)}: {store.m_coinText.text} [{Icon(store.m_rootPanel.transform)}]");
+            if (store.m_trader.m_lastSaid.Length > 0) _out.WriteLine($"  {Localization.instance.Localize(store.m_trader.m_name)} says: {store.m_trader.m_lastSaid}");
+            int number = 0;
+            foreach (Transform row in store.m_listRoot)
+            {
+                TMP_Text name = row.Find("name").GetComponent<TMP_Text>();
+                string selected = row.Find("selected").gameObject.activeSelf ? ">" : " ";
+                string greyed = name.color == Color.white ? "" : "  (greyed)";
+                _out.WriteLine($"  {selected} {++number}. {name.text}  {row.Find("price").GetComponent<TMP_Text>().text} [{Icon(row)}]{greyed}");
+            }
+            foreach (Button button in store.m_rootPanel.GetComponentsInChildren<Button>().Where(b => b.transform.parent != store.m_listRoot))
+                _out.WriteLine($"  [{button.GetComponentInChildren<TMP_Text>().text}{(button.interactable ? "" : ": disabled, " + button.GetComponent<UITooltip>().m_text)}]");
+        }
 
         private void ShowPrefab(string name)
         {
@@ -222,6 +287,8 @@ namespace WelveNor.Host
             MessageHud.instance.gameObject.AddComponent<Hud>();
             new GameObject("Menu").AddComponent<Menu>();
             new GameObject("Main Camera").AddComponent<GameCamera>();
+            StoreGui.CreateWindow(MessageHud.instance.transform);
+            UnityEngine.Object.Instantiate(GameContent.Bundle.LoadAsset<GameObject>("_MusicMan"));
             GameObject player = UnityEngine.Object.Instantiate(ZNetScene.instance.GetPrefab("Player"), Vector3.zero, Quaternion.identity);
             Player.m_localPlayer = player.GetComponent<Player>();
             Frames.Run(1, 0.1f);
@@ -237,6 +304,7 @@ namespace WelveNor.Host
             ZNet.m_localUid = ServerUid;
             ZNet.m_peerIDs.Clear();
             Paths.ConfigPath = configPath;
+            BepInEx.Logging.UnityLogSource.Attach();
             Directory.CreateDirectory(configPath);
             var loader = new GameObject("BepInEx_Manager");
             Plugin = loader.AddComponent<WelveNorPlugin>();

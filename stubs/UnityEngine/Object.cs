@@ -103,9 +103,9 @@ namespace UnityEngine
             var map = new Dictionary<object, object>();
             GameObject clone = source.CloneTree(map, parent);
             clone.name = source.name + "(Clone)";
-            if (position.HasValue) clone.transform.position = position.Value;
             foreach (var pair in map)
                 if (pair.Value is Component c) CopyFields(pair.Key, c, map);
+            if (position.HasValue) clone.transform.position = position.Value;
             clone.WakeTree();
             return original is GameObject ? clone : (Object)map[original];
         }
@@ -117,7 +117,7 @@ namespace UnityEngine
             return copy;
         }
 
-        private static readonly HashSet<string> EngineFields = new() { "_id", "m_destroyed", "_gameObject", "m_awoken", "m_started", "m_enabled", "m_invokes", "m_coroutines" };
+        private static readonly HashSet<string> EngineFields = new() { "_id", "m_destroyed", "_gameObject", "m_awoken", "m_started", "m_enabled", "m_invokes", "m_coroutines", "_parent", "m_children" };
 
         private static void CopyFields(object from, object to, Dictionary<object, object> map)
         {

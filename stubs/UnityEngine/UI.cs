@@ -4,6 +4,7 @@
 // screen place is the sum of its anchored positions up to its canvas.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -69,14 +70,23 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
 
+    [Serializable]
     public class UnityEvent
     {
-        private readonly List<UnityAction> _listeners = new();
+        // Internal rather than private, so Instantiate's copy of a derived event (ButtonClickedEvent) gets its own lists.
+        internal readonly List<UnityAction> _listeners = new();
+        internal readonly List<UnityAction> _persistentListeners = new();
 
         public void AddListener(UnityAction call) => _listeners.Add(call);
         public void RemoveListener(UnityAction call) => _listeners.Remove(call);
+
+        /// <summary>Removes the listeners added from code; the ones wired in the scene stay, as in Unity.</summary>
         public void RemoveAllListeners() => _listeners.Clear();
-        public void Invoke() { foreach (UnityAction call in _listeners.ToArray()) call(); }
+
+        /// <summary>Stand-in only: a listener wired in the scene (a persistent call), which RemoveAllListeners keeps.</summary>
+        public void AddPersistentListener(UnityAction call) => _persistentListeners.Add(call);
+
+        public void Invoke() { foreach (UnityAction call in _persistentListeners.Concat(_listeners).ToArray()) call(); }
     }
 }
 
@@ -177,6 +187,7 @@ namespace UnityEngine.UI
 
     public class Button : Selectable, IPointerClickHandler
     {
+        [Serializable]
         public class ButtonClickedEvent : UnityEvent { }
 
         public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();

@@ -11,6 +11,7 @@ public partial class Character : MonoBehaviour
     public ZNetView m_nview;
     public static readonly List<Character> s_characters = new List<Character>();
 
+    [MethodImpl(MethodImplOptions.NoInlining)]
     protected virtual void Awake()
     {
         m_nview = GetComponent<ZNetView>();
@@ -39,10 +40,7 @@ public class Humanoid : Character
 {
     public Inventory m_inventory = new Inventory("Inventory", null, 8, 4);
 
-    /// <summary>
-    /// Each character has an inventory of its own: Unity gives every instance a field that is not
-    /// serialized fresh, where the stand-in's Instantiate would share the prefab's.
-    /// </summary>
+    // Each character gets its own inventory on waking; a copy made by Instantiate would share the prefab's.
     protected override void Awake()
     {
         base.Awake();
@@ -58,6 +56,7 @@ public partial class Player : Humanoid
     public static readonly List<Player> s_players = new List<Player>();
     public long m_playerID;
     public string m_playerName = "Player";
+    public CraftingStation m_currentStation;
 
     protected override void Awake()
     {

@@ -26,7 +26,7 @@ public class Menu : MonoBehaviour
 
     private void Update()
     {
-        if (ZInput.GetButtonDown("Menu") && !TextInput.IsVisible()) m_visible = !m_visible;
+        if (ZInput.GetButtonDown("Menu") && !TextInput.IsVisible() && !StoreGui.IsVisible()) m_visible = !m_visible;
     }
 
     public static bool IsVisible() => instance != null && instance.m_visible;
