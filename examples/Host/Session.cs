@@ -169,20 +169,6 @@ namespace WelveNor.Host
                 }
                 _out.WriteLine(target == null ? $"Killed {a[1]} with {hits} hits" : $"Hit {a[1]} {hits} times; its owner, peer {owner}, takes the hits");
             });
-            Verb("player", "player <n>   (the host acts as peer n and its player, peer 1 being the server; peer n's player appears the first time, with player id n)", a =>
-            {
-                long uid = long.Parse(a[1]);
-                Player? player = Player.GetAllPlayers().FirstOrDefault(p => p.m_nview.GetZDO().GetOwner() == uid);
-                if (player == null)
-                {
-                    player = UnityEngine.Object.Instantiate(ZNetScene.instance.GetPrefab("Player"), Player.m_localPlayer.transform.position + Vector3.right * 2, Quaternion.identity).GetComponent<Player>();
-                    player.m_nview.GetZDO().SetOwner(uid);
-                    player.m_playerID = uid;
-                }
-                ActAs(uid, uid == ServerUid);
-                Player.m_localPlayer = player;
-                _out.WriteLine($"Playing as peer {uid}'s player, id {player.GetPlayerID()}");
-            });
             Verb("show", "show   (the texts of the open UI, then the messages since the last look)", _ =>
             {
                 foreach (Canvas canvas in UnityEngine.Object.FindObjectsByType<Canvas>(FindObjectsSortMode.None))
@@ -198,11 +184,23 @@ namespace WelveNor.Host
         private const long ServerUid = 1;
         private const float PlayerHitDamage = 4f;
         private readonly Dictionary<long, List<long>> _peersOf = new();
+        private readonly Dictionary<long, Player> _playerOf = new();
+
+        private static Player SpawnPlayer(string name, long id)
+        {
+            Player player = UnityEngine.Object.Instantiate(ZNetScene.instance.GetPrefab("Player"), Vector3.zero, Quaternion.identity).GetComponent<Player>();
+            player.m_playerName = name;
+            player.m_playerID = id;
+            return player;
+        }
 
         /// <summary>
         /// The plug-in's settings are one set per process, so the host acting as another peer swaps
         /// that peer's state in: its peer id, role and peers, and its own config file, which BepInEx
         /// then reads again. Each peer's file is kept beside the plug-in's as peer&lt;n&gt;.cfg.
+        /// Each peer is a game with its own local player (a new peer's character has the peer's id,
+        /// and is spawned once the host acts as that peer, which so owns it); the others' players
+        /// stay in the world as remote ones.
         /// </summary>
         private void ActAs(long uid, bool server)
         {
@@ -210,7 +208,9 @@ namespace WelveNor.Host
             Plugin.Config.Save();
             File.Copy(ConfigFile, PeerFile(ZNet.m_localUid), true);
             _peersOf[ZNet.m_localUid] = ZNet.m_peerIDs.ToList();
+            _playerOf[ZNet.m_localUid] = Player.m_localPlayer;
             ZNet.m_localUid = uid;
+            Player.m_localPlayer = _playerOf.GetValueOrDefault(uid) ?? SpawnPlayer("Player", uid);
             ZNet.instance.m_isServer = server;
             ZNet.m_peerIDs.Clear();
             ZNet.m_peerIDs.AddRange(_peersOf.GetValueOrDefault(uid, new List<long>()));

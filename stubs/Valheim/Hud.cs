@@ -39,6 +39,8 @@ public class Localization
         { "item_trophy_deer", "Deer trophy" },
         { "item_silver", "Silver" },
         { "item_flint", "Flint" },
+        { "item_mushroomblue", "Magecap" },
+        { "item_mushroomjotunpuffs", "Jotun Puffs" },
     };
 
     public void AddWord(string key, string value) => m_translations[key] = value;

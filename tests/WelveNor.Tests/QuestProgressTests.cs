@@ -80,17 +80,17 @@ namespace WelveNor.Tests
         {
             Game game = NewWorld();
             game.Run("interact Golden_Dragon_Selririo", "click \"Deer Hunter\"", "click X",
-                "player 2", "interact Golden_Dragon_Selririo", "click \"Deer Hunter\"", "click X",
-                "player 1", "spawn Deer", "player 2", "kill Deer", "player 1", "frames 1");
+                "join 2", "interact Golden_Dragon_Selririo", "click \"Deer Hunter\"", "click X",
+                "server", "spawn Deer", "client 2", "kill Deer", "server", "frames 1");
             Assert.Equal(0, Kills());
 
-            game.Run("player 2");
+            game.Run("client 2");
             Assert.Equal(0, Kills());
             game.Run("frames 1", "show");
             Assert.Equal(1, Kills());
             Assert.Contains("Deer Hunter / Kill 10 Deers (1/10)", game.Output.ToString());
 
-            game.Run("player 1");
+            game.Run("server");
             Assert.Equal(0, Kills());
         }
 
