@@ -38,6 +38,13 @@ namespace WelveNor.Host
                 bool added = Player.m_localPlayer.GetInventory().AddItem(a[1], a.Length > 2 ? int.Parse(a[2]) : 1, 1, 0, 0, "") != null;
                 _out.WriteLine(added ? $"Gave {a[1]}" : $"No item {a[1]}, or no room");
             });
+            Verb("drop", "drop <prefab> <n>   (takes items out of the player's inventory)", a =>
+            {
+                GameObject? prefab = ObjectDB.instance.GetItemPrefab(a[1]);
+                if (prefab == null) { _out.WriteLine($"No item {a[1]}"); return; }
+                Player.m_localPlayer.GetInventory().RemoveItem(prefab.GetComponent<ItemDrop>().m_itemData.m_shared.m_name, a.Length > 2 ? int.Parse(a[2]) : 1);
+                _out.WriteLine($"Dropped {a[1]}");
+            });
             Verb("inventory", "inventory", _ =>
             {
                 foreach (ItemDrop.ItemData item in Player.m_localPlayer.GetInventory().GetAllItems())

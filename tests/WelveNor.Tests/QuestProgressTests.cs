@@ -12,7 +12,8 @@ namespace WelveNor.Tests
 
         /// <summary>
         /// Starts the game in a world of its own, with a player id the kill credit can name, and
-        /// places a Toski camp with the board's dragon.
+        /// places a Toski camp with the board's dragon. The board keeps its view for the process,
+        /// so a test that turns to the overview (its cards label the claim) turns back.
         /// </summary>
         private static Game NewWorld()
         {
@@ -31,7 +32,7 @@ namespace WelveNor.Tests
         public void Picking25FlintCompletesFlintGathererAndClaimingTakesTheFlintForTheCoins()
         {
             Game game = NewWorld();
-            game.Run("interact Golden_Dragon_Selririo", "click \"Flint Gatherer\"", "give Flint 25", "click OVERVIEW", "click \"CLAIM REWARD\"", "show");
+            game.Run("interact Golden_Dragon_Selririo", "click \"Flint Gatherer\"", "give Flint 25", "click OVERVIEW", "click \"CLAIM REWARD\"", "show", "click \"BIOME VIEW\"");
 
             string shown = game.Output.ToString();
             Assert.Contains("Message Center: Quest Complete: Flint Gatherer", shown);
@@ -47,9 +48,7 @@ namespace WelveNor.Tests
         public void ClaimingAGatherQuestWithoutItsItemsIsRefusedAndTakesNothing()
         {
             Game game = NewWorld();
-            game.Run("interact Golden_Dragon_Selririo", "click \"Flint Gatherer\"", "give Flint 25");
-            Inventory.RemoveItem("$item_flint", 5);
-            game.Run("click OVERVIEW", "click \"CLAIM REWARD\"", "show");
+            game.Run("interact Golden_Dragon_Selririo", "click \"Flint Gatherer\"", "give Flint 25", "drop Flint 5", "click OVERVIEW", "click \"CLAIM REWARD\"", "show", "click \"BIOME VIEW\"");
 
             Assert.Contains("Message Center: You need 25x Flint to turn in this quest", game.Output.ToString());
             Assert.Equal(20, Inventory.CountItems("$item_flint"));
@@ -100,7 +99,7 @@ namespace WelveNor.Tests
             Game game = NewWorld();
             game.Run("give TrophyEikthyr 1", "frames 3");
             Inventory.RemoveAll();
-            game.Run("frames 3", "interact Golden_Dragon_Selririo", "click OVERVIEW", "show");
+            game.Run("frames 3", "interact Golden_Dragon_Selririo", "click OVERVIEW", "show", "click \"BIOME VIEW\"");
 
             string shown = game.Output.ToString();
             Assert.Contains("Message Center: Quest Board Unlocked\nBlack Forest", shown);
