@@ -38,6 +38,13 @@ namespace WelveNor.Host
                 bool added = Player.m_localPlayer.GetInventory().AddItem(a[1], a.Length > 2 ? int.Parse(a[2]) : 1, 1, 0, 0, "") != null;
                 _out.WriteLine(added ? $"Gave {a[1]}" : $"No item {a[1]}, or no room");
             });
+            Verb("drop", "drop <prefab> <n>   (takes items out of the player's inventory)", a =>
+            {
+                GameObject? prefab = ObjectDB.instance.GetItemPrefab(a[1]);
+                if (prefab == null) { _out.WriteLine($"No item {a[1]}"); return; }
+                Player.m_localPlayer.GetInventory().RemoveItem(prefab.GetComponent<ItemDrop>().m_itemData.m_shared.m_name, a.Length > 2 ? int.Parse(a[2]) : 1);
+                _out.WriteLine($"Dropped {a[1]}");
+            });
             Verb("inventory", "inventory", _ =>
             {
                 foreach (ItemDrop.ItemData item in Player.m_localPlayer.GetInventory().GetAllItems())
@@ -152,9 +159,9 @@ namespace WelveNor.Host
                 _out.WriteLine(button.IsInteractable() ? $"Clicked {label}" : $"{label} can't be clicked now");
                 button.OnPointerClick(new PointerEventData());
             });
-            Verb("key", "key <KeyCode>   (presses a key, e.g. Escape or Mouse0, and runs a frame)", a =>
+            Verb("key", "key <KeyCode>...   (presses keys together, e.g. Escape, or LeftAlt Mouse2, and runs a frame)", a =>
             {
-                Input.Press(Enum.Parse<KeyCode>(a[1], true));
+                foreach (string key in a.Skip(1)) Input.Press(Enum.Parse<KeyCode>(key, true));
                 Frames.Run(1, 0.1f);
             });
             Verb("character", "character <name> <id>   (the local player leaves the world; that character enters it)", a => Enter(a[1], long.Parse(a[2])));
@@ -162,6 +169,19 @@ namespace WelveNor.Host
             {
                 ZNet.m_worldUid = long.Parse(a[1]);
                 Enter(Player.m_localPlayer.m_playerName, Player.m_localPlayer.m_playerID);
+            });
+            Verb("kill", "kill <prefab>   (the player hits the spawned creature, a frame between hits, until its health is gone)", a =>
+            {
+                Character? target = (GameObject.Find(a[1] + "(Clone)") ?? GameObject.Find(a[1]))?.GetComponent<Character>();
+                if (target == null || target.IsPlayer()) { _out.WriteLine($"No {a[1]} here"); return; }
+                long owner = target.m_nview.GetZDO().GetOwner();
+                int hits = Mathf.CeilToInt(target.GetHealth() / PlayerHitDamage);
+                for (int i = 0; i < hits; i++)
+                {
+                    target.Damage(new HitData { m_damage = PlayerHitDamage, m_attacker = Player.m_localPlayer.m_nview.GetZDO().m_uid });
+                    Frames.Run(1, 0.1f);
+                }
+                _out.WriteLine(target == null ? $"Killed {a[1]} with {hits} hits" : $"Hit {a[1]} {hits} times; its owner, peer {owner}, takes the hits");
             });
             Verb("show", "show   (the texts of the open UI, then the messages since the last look)", _ =>
             {
@@ -176,6 +196,7 @@ namespace WelveNor.Host
         }
 
         private const long ServerUid = 1;
+        private const float PlayerHitDamage = 4f;
         private readonly Dictionary<long, List<long>> _peersOf = new();
         private readonly Dictionary<long, Player> _playerOf = new();
 
@@ -205,8 +226,9 @@ namespace WelveNor.Host
         /// The plug-in's settings are one set per process, so the host acting as another peer swaps
         /// that peer's state in: its peer id, role and peers, and its own config file, which BepInEx
         /// then reads again. Each peer's file is kept beside the plug-in's as peer&lt;n&gt;.cfg.
-        /// Each peer is a game with its own local player (a new peer's character has the peer's id);
-        /// the others' players stay in the world as remote ones.
+        /// Each peer is a game with its own local player (a new peer's character has the peer's id,
+        /// and is spawned once the host acts as that peer, which so owns it); the others' players
+        /// stay in the world as remote ones.
         /// </summary>
         private void ActAs(long uid, bool server)
         {
@@ -215,8 +237,8 @@ namespace WelveNor.Host
             File.Copy(ConfigFile, PeerFile(ZNet.m_localUid), true);
             _peersOf[ZNet.m_localUid] = ZNet.m_peerIDs.ToList();
             _playerOf[ZNet.m_localUid] = Player.m_localPlayer;
-            Player.m_localPlayer = _playerOf.GetValueOrDefault(uid) ?? SpawnPlayer("Player", uid);
             ZNet.m_localUid = uid;
+            Player.m_localPlayer = _playerOf.GetValueOrDefault(uid) ?? SpawnPlayer("Player", uid);
             ZNet.instance.m_isServer = server;
             ZNet.m_peerIDs.Clear();
             ZNet.m_peerIDs.AddRange(_peersOf.GetValueOrDefault(uid, new List<long>()));
