@@ -32,5 +32,30 @@ namespace WelveNor.Tests
         {
             foreach (string line in lines) Host.Execute(line);
         }
+
+        /// <summary>
+        /// Starts the game in a world of its own (quest state is kept per character and world), with
+        /// a player id the kill credit can name, runs the given commands, then places a Toski camp.
+        /// </summary>
+        public static Game InNewWorld(params string[] before)
+        {
+            var game = new Game();
+            ZNet.m_worldUid = DateTime.UtcNow.Ticks;
+            Player.m_localPlayer.m_playerID = 1;
+            game.Run(before);
+            game.Run("place Toski_campNoTree");
+            return game;
+        }
+
+        /// <summary>As InNewWorld, then the player uses the camp's dragon and looks at what opened.</summary>
+        public static Game UseDragon(params string[] before)
+        {
+            Game game = InNewWorld(before);
+            game.Run("interact Golden_Dragon_Selririo", "show");
+            return game;
+        }
+
+        /// <summary>A line of the host's output as `show` prints it.</summary>
+        public static string Line(string text) => "  " + text + Environment.NewLine;
     }
 }

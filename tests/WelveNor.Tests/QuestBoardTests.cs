@@ -9,38 +9,23 @@ namespace WelveNor.Tests
     {
         private const string DeerHunter = "town_meadows_deer_hunter";
 
-        /// <summary>
-        /// Starts the game in a world of its own (quest state is kept per character and world),
-        /// runs the given commands, then places a Toski camp and uses its dragon.
-        /// </summary>
-        private static Game UseDragon(params string[] before)
-        {
-            var game = new Game();
-            ZNet.m_worldUid = DateTime.UtcNow.Ticks;
-            game.Run(before);
-            game.Run("place Toski_campNoTree", "interact Golden_Dragon_Selririo", "show");
-            return game;
-        }
-
-        private static string Line(string text) => "  " + text + Environment.NewLine;
-
         [Fact]
         public void UsingTheDragonOpensTheBoardOnTheThreeMeadowsQuests()
         {
-            string shown = UseDragon().Output.ToString();
+            string shown = Game.UseDragon().Output.ToString();
 
             Assert.Contains("Nugget's Quest Board", shown);
-            Assert.Contains(Line("QUEST BOARD"), shown);
-            Assert.Contains(Line("MEADOWS"), shown);
-            Assert.Contains(Line("Deer Hunter"), shown);
-            Assert.Contains(Line("Flint Gatherer"), shown);
-            Assert.Contains(Line("Berry Forager"), shown);
+            Assert.Contains(Game.Line("QUEST BOARD"), shown);
+            Assert.Contains(Game.Line("MEADOWS"), shown);
+            Assert.Contains(Game.Line("Deer Hunter"), shown);
+            Assert.Contains(Game.Line("Flint Gatherer"), shown);
+            Assert.Contains(Game.Line("Berry Forager"), shown);
         }
 
         [Fact]
         public void AnAcceptedQuestCancelledThroughThePopupIsNotAcceptedAndOnCooldown()
         {
-            Game game = UseDragon();
+            Game game = Game.UseDragon();
             game.Run("click \"Deer Hunter\"");
             Assert.True(TownQuestPlayerManager.IsAccepted(DeerHunter));
 
@@ -57,11 +42,11 @@ namespace WelveNor.Tests
         [Fact]
         public void WithTheBoardSettingOffTheDragonDoesNotOpenIt()
         {
-            string shown = UseDragon("set \"10 - Quest Board - General\" \"01 - Nugget Quest Board\" false").Output.ToString();
+            string shown = Game.UseDragon("set \"10 - Quest Board - General\" \"01 - Nugget Quest Board\" false").Output.ToString();
 
             Assert.False(TownQuestBoardUI.IsOpen);
             Assert.DoesNotContain("Nugget's Quest Board", shown);
-            Assert.DoesNotContain(Line("QUEST BOARD"), shown);
+            Assert.DoesNotContain(Game.Line("QUEST BOARD"), shown);
         }
 
         [Fact]

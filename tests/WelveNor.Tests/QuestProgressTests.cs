@@ -10,19 +10,8 @@ namespace WelveNor.Tests
         private const string DeerHunter = "town_meadows_deer_hunter";
         private const string FlintGatherer = "town_meadows_flint_gatherer";
 
-        /// <summary>
-        /// Starts the game in a world of its own, with a player id the kill credit can name, and
-        /// places a Toski camp with the board's dragon. The board keeps its view for the process,
-        /// so a test that turns to the overview (its cards label the claim) turns back.
-        /// </summary>
-        private static Game NewWorld()
-        {
-            var game = new Game();
-            ZNet.m_worldUid = DateTime.UtcNow.Ticks;
-            Player.m_localPlayer.m_playerID = 1;
-            game.Run("place Toski_campNoTree");
-            return game;
-        }
+        // The board keeps its view for the process, so a test that turns to the overview (its cards
+        // label the claim) turns back.
 
         private static Inventory Inventory => Player.m_localPlayer.GetInventory();
 
@@ -31,7 +20,7 @@ namespace WelveNor.Tests
         [Fact]
         public void Picking25FlintCompletesFlintGathererAndClaimingTakesTheFlintForTheCoins()
         {
-            Game game = NewWorld();
+            Game game = Game.InNewWorld();
             game.Run("interact Golden_Dragon_Selririo", "click \"Flint Gatherer\"", "give Flint 25", "click OVERVIEW", "click \"CLAIM REWARD\"", "show", "click \"BIOME VIEW\"");
 
             string shown = game.Output.ToString();
@@ -47,7 +36,7 @@ namespace WelveNor.Tests
         [Fact]
         public void ClaimingAGatherQuestWithoutItsItemsIsRefusedAndTakesNothing()
         {
-            Game game = NewWorld();
+            Game game = Game.InNewWorld();
             game.Run("interact Golden_Dragon_Selririo", "click \"Flint Gatherer\"", "give Flint 25", "drop Flint 5", "click OVERVIEW", "click \"CLAIM REWARD\"", "show", "click \"BIOME VIEW\"");
 
             Assert.Contains("Message Center: You need 25x Flint to turn in this quest", game.Output.ToString());
@@ -59,7 +48,7 @@ namespace WelveNor.Tests
         [Fact]
         public void ADeerKilledByThePlayerCountsButNotOneDying31SecondsAfterThePlayersLastHit()
         {
-            Game game = NewWorld();
+            Game game = Game.InNewWorld();
             game.Run("interact Golden_Dragon_Selririo", "click \"Deer Hunter\"", "click X", "spawn Deer", "kill Deer");
             Assert.Equal(1, Kills());
 
@@ -77,7 +66,7 @@ namespace WelveNor.Tests
         [Fact]
         public void AKillCreditedToThePlayerOfAnotherPeerReachesThatPeerAndCountsForThatPlayerOnly()
         {
-            Game game = NewWorld();
+            Game game = Game.InNewWorld();
             game.Run("interact Golden_Dragon_Selririo", "click \"Deer Hunter\"", "click X",
                 "join 2", "interact Golden_Dragon_Selririo", "click \"Deer Hunter\"", "click X",
                 "server", "spawn Deer", "client 2", "kill Deer", "server", "frames 1");
@@ -96,7 +85,7 @@ namespace WelveNor.Tests
         [Fact]
         public void TrophyEikthyrInTheInventoryUnlocksTheBlackForestPageForGood()
         {
-            Game game = NewWorld();
+            Game game = Game.InNewWorld();
             game.Run("give TrophyEikthyr 1", "frames 3");
             Inventory.RemoveAll();
             game.Run("frames 3", "interact Golden_Dragon_Selririo", "click OVERVIEW", "show", "click \"BIOME VIEW\"");
