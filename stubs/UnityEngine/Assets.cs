@@ -30,8 +30,6 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public void SetPixels(Color[] colors) { }
-        public void SetPixel(int x, int y, Color c) { }
         public void Apply() { }
     }
 
@@ -73,7 +71,6 @@ namespace UnityEngine
             created.name = path;
             return created;
         }
-        public static void UnloadUnusedAssets() { }
     }
 
     public class AssetBundle : Object
@@ -97,17 +94,7 @@ namespace UnityEngine
             return bundle;
         }
 
-        public static AssetBundle LoadFromFile(string path) => LoadFromStream(File.OpenRead(path));
-
-        public void Unload(bool unloadAllLoadedObjects)
-        {
-            LoadedBundles.Remove(this);
-            if (unloadAllLoadedObjects) foreach (Object o in _assets.Values) Destroy(o);
-            MarkDestroyed();
-        }
-
         public bool Contains(string name) => _assets.ContainsKey(name);
-        public string[] GetAllAssetNames() => _assets.Keys.ToArray();
 
         public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T))!;
         public Object? LoadAsset(string name) => LoadAsset(name, typeof(Object));

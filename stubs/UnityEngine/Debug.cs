@@ -15,10 +15,6 @@ namespace UnityEngine
         public static void LogError(object? message) => Application.Raise(message?.ToString() ?? "Null", LogType.Error);
         public static void LogError(object? message, Object? context) => LogError(message);
         public static void LogException(Exception exception) => Application.Raise(exception.ToString(), LogType.Exception);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
-        public static void LogWarningFormat(string format, params object[] args) => LogWarning(string.Format(format, args));
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
-        public static void DrawLine(Vector3 a, Vector3 b, Color c, float t = 0) { }
     }
 
     public static class Application
@@ -27,14 +23,6 @@ namespace UnityEngine
 
         public static event LogCallback? logMessageReceived;
         public static string version => "0.0.0";
-        public static string productName => "game";
-        public static bool isBatchMode => true;
-        public static bool isEditor => false;
-        public static bool isFocused => true;
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static int targetFrameRate { get; set; } = -1;
-        public static string persistentDataPath => System.IO.Path.GetTempPath();
-        public static void Quit() { }
 
         internal static void Raise(string message, LogType type)
         {
@@ -42,6 +30,4 @@ namespace UnityEngine
             else logMessageReceived(message, "", type);
         }
     }
-
-    public enum RuntimePlatform { WindowsPlayer = 2, LinuxPlayer = 13 }
 }

@@ -27,7 +27,6 @@ namespace UnityEngine
     {
         private static readonly HashSet<KeyCode> Down = new();
         private static readonly HashSet<KeyCode> Held = new();
-        private static readonly HashSet<KeyCode> Up = new();
 
         /// <summary>Stand-in only: the key goes down for the next frame (held too while <paramref name="hold"/>), then is released.</summary>
         public static void Press(KeyCode key, bool hold = false)
@@ -37,36 +36,26 @@ namespace UnityEngine
             if (!hold) Releasing.Add(key);
         }
 
-        /// <summary>Stand-in only: releases a held key at the end of the next frame.</summary>
-        public static void Release(KeyCode key) => Releasing.Add(key);
-
         private static readonly HashSet<KeyCode> Releasing = new();
 
         internal static void EndFrame()
         {
             Down.Clear();
-            Up.Clear();
-            foreach (KeyCode key in Releasing) { Held.Remove(key); Up.Add(key); }
+            foreach (KeyCode key in Releasing) Held.Remove(key);
             Releasing.Clear();
         }
 
-        /// <summary>Forgets this frame's presses and releases, so no later reader sees them this frame.</summary>
+        /// <summary>Forgets this frame's presses, so no later reader sees them this frame.</summary>
         public static void ResetInputAxes()
         {
             Down.Clear();
-            Up.Clear();
         }
 
         public static bool GetKeyDown(KeyCode key) => Down.Contains(key);
         public static bool GetKey(KeyCode key) => Held.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => Up.Contains(key);
         public static bool GetMouseButtonDown(int button) => Down.Contains(KeyCode.Mouse0 + button);
         public static bool GetMouseButton(int button) => Held.Contains(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => Up.Contains(KeyCode.Mouse0 + button);
-        public static bool anyKeyDown => Down.Count > 0;
-        public static bool anyKey => Held.Count > 0;
         public static Vector3 mousePosition { get; set; }
         public static Vector2 mouseScrollDelta { get; set; }
-        public static float GetAxis(string axis) => 0f;
     }
 }

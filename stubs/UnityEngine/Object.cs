@@ -11,7 +11,6 @@ namespace UnityEngine
 {
     public enum FindObjectsSortMode { None, InstanceID }
     public enum FindObjectsInactive { Exclude, Include }
-    public enum HideFlags { None = 0, HideAndDontSave = 61, DontSave = 52 }
 
     public class Object
     {
@@ -24,7 +23,6 @@ namespace UnityEngine
         public Object() => Live.Add(this);
 
         public virtual string name { get => _name; set => _name = value ?? ""; }
-        public HideFlags hideFlags { get; set; }
         public int GetInstanceID() => _id;
         public override string ToString() => $"{name} ({GetType().Name})";
 
@@ -186,7 +184,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => _activeSelf;
         public bool activeInHierarchy => _activeSelf && !IsAsset && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
-        public bool isStatic { get; set; }
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
         public bool CompareTag(string t) => tag == t;
@@ -404,7 +401,6 @@ namespace UnityEngine
         public Transform root => _parent is null ? this : _parent.root;
         public int childCount => m_children.Count;
         public Transform GetChild(int index) => m_children[index];
-        public Vector3 localPosition { get => _localPosition; set => _localPosition = value; }
         public Vector3 position
         {
             get => _parent is null ? _localPosition : _parent.position + _localPosition;
@@ -414,7 +410,6 @@ namespace UnityEngine
         public Quaternion localRotation { get; set; } = Quaternion.identity;
         public Vector3 localScale { get; set; } = Vector3.one;
         public Vector3 eulerAngles { get; set; }
-        public Vector3 localEulerAngles { get; set; }
         public Vector3 forward => Vector3.forward;
         public Vector3 right => Vector3.right;
         public Vector3 up => Vector3.up;
@@ -428,16 +423,8 @@ namespace UnityEngine
             newParent?.m_children.Add(this);
             if (worldPositionStays) position = world;
         }
-        public void SetPositionAndRotation(Vector3 pos, Quaternion rot) { position = pos; rotation = rot; }
         public void SetAsLastSibling() { if (_parent is null) return; _parent.m_children.Remove(this); _parent.m_children.Add(this); }
         public void SetAsFirstSibling() { if (_parent is null) return; _parent.m_children.Remove(this); _parent.m_children.Insert(0, this); }
-        public void SetSiblingIndex(int index) { if (_parent is null) return; _parent.m_children.Remove(this); _parent.m_children.Insert(Math.Clamp(index, 0, _parent.m_children.Count), this); }
-        public int GetSiblingIndex() => _parent?.m_children.IndexOf(this) ?? 0;
-        public bool IsChildOf(Transform other) { for (Transform? t = this; t is not null; t = t._parent) if (t == other) return true; return false; }
-        public void LookAt(Vector3 target) { }
-        public void Rotate(Vector3 euler) { }
-        public Vector3 TransformPoint(Vector3 p) => position + p;
-        public Vector3 InverseTransformPoint(Vector3 p) => p - position;
 
         /// <summary>Finds a child by name, or by a path of names separated by '/'.</summary>
         public Transform? Find(string path)

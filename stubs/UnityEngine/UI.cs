@@ -78,7 +78,6 @@ namespace UnityEngine.Events
         internal readonly List<UnityAction> _persistentListeners = new();
 
         public void AddListener(UnityAction call) => _listeners.Add(call);
-        public void RemoveListener(UnityAction call) => _listeners.Remove(call);
 
         /// <summary>Removes the listeners added from code; the ones wired in the scene stay, as in Unity.</summary>
         public void RemoveAllListeners() => _listeners.Clear();

@@ -22,7 +22,6 @@ public partial class Character : MonoBehaviour
 
     public virtual bool IsPlayer() => false;
     public float GetHealth() => m_health;
-    public void SetHealth(float health) => m_health = health;
     public string GetHoverName() => Localization.instance.Localize(m_name);
 
     /// <summary>Shows a message to this character; only the local player has a HUD to show it on.</summary>

@@ -65,8 +65,6 @@ public class EffectList
         public bool m_enabled = true;
     }
 
-    public bool HasEffects() => Array.Exists(m_effectPrefabs, e => e.m_enabled && e.m_prefab != null);
-
     public GameObject[] Create(Vector3 basePos, Quaternion baseRot, Transform baseParent = null, float scale = 1f, int variant = -1)
     {
         var created = new List<GameObject>();

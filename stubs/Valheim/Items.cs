@@ -14,11 +14,9 @@ public class ItemDrop : MonoBehaviour
     public class ItemData
     {
         public int m_stack = 1;
-        public float m_durability = 100f;
         public int m_quality = 1;
         public int m_variant;
         public Vector2i m_gridPos;
-        public bool m_equipped;
         public SharedData m_shared = new SharedData();
         public GameObject m_dropPrefab;
 
@@ -32,25 +30,14 @@ public class ItemDrop : MonoBehaviour
 
         public string GetTooltip(int stackOverride = -1) => Localization.instance.Localize(m_shared.m_description);
 
-        public enum ItemType
-        {
-            None = 0, Material = 1, Consumable = 2, OneHandedWeapon = 3, Bow = 4, Shield = 5, Helmet = 6, Chest = 7,
-            Ammo = 9, Customization = 10, Legs = 11, Hands = 12, Trophy = 13, TwoHandedWeapon = 14, Torch = 15,
-            Misc = 16, Shoulder = 17, Utility = 18, Tool = 19, Attach_Atgeir = 20, Fish = 21, TwoHandedWeaponLeft = 22, AmmoNonEquipable = 23, Trinket = 24
-        }
-
         [Serializable]
         public class SharedData
         {
             public string m_name = "";
             public string m_description = "";
             public Sprite[] m_icons = Array.Empty<Sprite>();
-            public ItemType m_itemType = ItemType.Misc;
             public int m_maxStackSize = 1;
-            public int m_maxQuality = 1;
-            public float m_weight = 1f;
             public int m_value;
-            public bool m_teleportable = true;
         }
     }
 

@@ -12,7 +12,6 @@ public struct ZDOID : IEquatable<ZDOID>
     public uint ID;
     public ZDOID(long userID, uint id) { UserID = userID; ID = id; }
     public static ZDOID None => default;
-    public bool IsNone() => UserID == 0 && ID == 0;
     public bool Equals(ZDOID other) => UserID == other.UserID && ID == other.ID;
     public override bool Equals(object obj) => obj is ZDOID other && Equals(other);
     public override int GetHashCode() => HashCode.Combine(UserID, ID);
@@ -25,7 +24,7 @@ public class ZDO
 {
     private static uint s_nextId = 1;
     public ZDOID m_uid;
-    private long m_owner;
+    private readonly long m_owner;
     private readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
 
     public ZDO(long owner)
@@ -35,13 +34,10 @@ public class ZDO
     }
 
     public long GetOwner() => m_owner;
-    public void SetOwner(long owner) => m_owner = owner;
     public bool IsOwner() => ZNet.instance == null || m_owner == ZNet.GetUID();
     public void Set(string name, object value) => m_values[name] = value;
     public int GetInt(string name, int defaultValue = 0) => m_values.TryGetValue(name, out object v) ? (int)v : defaultValue;
-    public long GetLong(string name, long defaultValue = 0) => m_values.TryGetValue(name, out object v) ? (long)v : defaultValue;
     public string GetString(string name, string defaultValue = "") => m_values.TryGetValue(name, out object v) ? (string)v : defaultValue;
-    public bool GetBool(string name, bool defaultValue = false) => m_values.TryGetValue(name, out object v) ? (bool)v : defaultValue;
 }
 
 public class ZNetView : MonoBehaviour
@@ -57,7 +53,6 @@ public class ZNetView : MonoBehaviour
     public ZDO GetZDO() => m_zdo;
     public bool IsValid() => m_zdo != null;
     public bool IsOwner() => m_zdo != null && m_zdo.IsOwner();
-    public void ClaimOwnership() => m_zdo?.SetOwner(ZNet.GetUID());
 }
 
 public class ZNet : MonoBehaviour
@@ -91,7 +86,6 @@ public class ZNet : MonoBehaviour
     internal static IEnumerable<long> GetPeerIDs() => m_peerIDs.Append(m_localUid).Distinct();
     public long GetWorldUID() => m_worldUid;
     public bool IsServer() => m_isServer;
-    public bool IsDedicated() => false;
 
     /// <summary>The server's call when a client has joined: from now on it is one of the peers.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]

@@ -53,8 +53,6 @@ public class ZPackage
 
     public byte[] GetArray() => m_stream.ToArray();
     public int Size() => (int)m_stream.Length;
-    public int GetPos() => (int)m_stream.Position;
-    public void SetPos(int pos) => m_stream.Position = pos;
 
     /// <summary>Writes a value of one of the types a routed call carries.</summary>
     internal void WriteObject(object value)
