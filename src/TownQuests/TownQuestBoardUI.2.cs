@@ -169,7 +169,7 @@ namespace WelveNor.TownQuests {
 
     // REBUILD LAYOUT
 
-    private static void RebuildQuestLayout() {
+    internal static void RebuildQuestLayout() {
       // Nothing can be laid out until the panel exists. A mode or page change before that only
       // stores the new value.
       if (_panel == null)

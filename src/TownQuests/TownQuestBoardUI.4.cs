@@ -993,16 +993,16 @@ namespace WelveNor.TownQuests
 
         private static string GetRewardClaimMessage(TownQuest quest)
         {
-            // These two quest ids get fixed text listing several items instead of the
-            // RewardAmount/RewardPrefab pair. The match ignores case.
+            // These two quest ids pay several items, as GiveReward does: the RewardAmount/
+            // RewardPrefab pair first, then their fixed extras. The match ignores case.
             if (string.Equals(quest.QuestId, "town_ashlands_spoils_of_the_fallen", StringComparison.OrdinalIgnoreCase))
             {
-                return "Received 1x Iolite, 1x Bloodstone and 1x Jade";
+                return string.Format("Received {0}x {1}, 1x Bloodstone and 1x Jade", quest.RewardAmount, quest.RewardPrefab);
             }
 
             if (string.Equals(quest.QuestId, "town_ashlands_heart_of_the_morgen", StringComparison.OrdinalIgnoreCase))
             {
-                return "Received 1x Molten Core and 20x Flametal Ore";
+                return string.Format("Received {0}x {1} and 20x Flametal Ore", quest.RewardAmount, quest.RewardPrefab);
             }
 
             // Other quests report the raw reward prefab name, not a localised name.

@@ -174,9 +174,11 @@ namespace WelveNor.TownQuests
             // values.
             TownQuestManager.ReloadFromConfig();
 
-            // A closed board is not redrawn here.
+            // A closed board is not redrawn here. An open one is laid out again first, since
+            // Refresh only shows or hides the cards that exist: a re-enabled quest needs its card.
             if (TownQuestBoardUI.IsOpen)
             {
+                TownQuestBoardUI.RebuildQuestLayout();
                 TownQuestBoardUI.Refresh();
             }
 

@@ -8,6 +8,7 @@ namespace WelveNor.Tests
     public class QuestSettingsTests
     {
         private const string DeerHunterSection = "\"11 - Quest - Meadows - Deer Hunter\"";
+        private const string FlintGathererSection = "\"12 - Quest - Meadows - Flint Gatherer\"";
 
         [Fact]
         public void WithDeerHunterSetToTwoTwoDeerKillsCompleteItAndItsCardSaysSo()
@@ -27,7 +28,7 @@ namespace WelveNor.Tests
         [Fact]
         public void WithFlintGathererDisabledItIsNotOffered()
         {
-            string shown = Game.UseDragon("set \"12 - Quest - Meadows - Flint Gatherer\" \"01 - Enabled\" false").Output.ToString();
+            string shown = Game.UseDragon($"set {FlintGathererSection} \"01 - Enabled\" false").Output.ToString();
 
             Assert.Contains(Game.Line("Deer Hunter"), shown);
             Assert.Contains(Game.Line("Berry Forager"), shown);
@@ -38,7 +39,13 @@ namespace WelveNor.Tests
         public void ARewardSettingChangedWhileTheBoardIsOpenIsWhatClaimingGives()
         {
             Game game = Game.UseDragon($"set {DeerHunterSection} \"02 - Required Amount\" 1");
+            // Flint Gatherer is off while the board is open and when it is opened again, then on.
+            game.Run($"set {FlintGathererSection} \"01 - Enabled\" false");
             game.Run("click \"Deer Hunter\"", "click X", "spawn Deer", "kill Deer", "interact Golden_Dragon_Selririo");
+            game.Run($"set {FlintGathererSection} \"01 - Enabled\" true");
+            int mark = game.Output.GetStringBuilder().Length;
+            game.Run("show");
+            Assert.Contains(Game.Line("Flint Gatherer"), game.Output.ToString().Substring(mark));
             game.Run($"set {DeerHunterSection} \"03 - Reward Prefab\" Flint", $"set {DeerHunterSection} \"04 - Reward Amount\" 7",
                 "click OVERVIEW", "show", "click \"CLAIM REWARD\"", "show");
 
