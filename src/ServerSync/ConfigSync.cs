@@ -186,6 +186,7 @@ internal class ConfigSync
 
 	// A value set on a client, by the player or by the config file being read again, is the client's
 	// own: it goes through AssignLocalValue, which keeps it aside while the server's value is in force.
+	// A value that can't be converted is left to the original method, which ignores it with a warning.
 	private static bool AssignLocalSerializedValue(ConfigEntryBase __instance, string value)
 	{
 		if (!IsClient() || FindEntry(__instance) is not { SynchronizedConfig: true } entry)
@@ -193,7 +194,17 @@ internal class ConfigSync
 			return true;
 		}
 
-		entry.GetType().GetMethod(nameof(SyncedConfigEntry<object>.AssignLocalValue))!.Invoke(entry, new[] { TomlTypeConverter.ConvertToValue(value, __instance.SettingType) });
+		object converted;
+		try
+		{
+			converted = TomlTypeConverter.ConvertToValue(value, __instance.SettingType);
+		}
+		catch (Exception)
+		{
+			return true;
+		}
+
+		entry.GetType().GetMethod(nameof(SyncedConfigEntry<object>.AssignLocalValue))!.Invoke(entry, new[] { converted });
 		return false;
 	}
 

@@ -64,8 +64,19 @@ namespace BepInEx.Configuration
         [MethodImpl(MethodImplOptions.NoInlining)]
         public string GetSerializedValue() => Serialize(BoxedValue);
 
+        /// <summary>A value that can't be read is ignored with a warning; the value in force stays.</summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void SetSerializedValue(string value) => BoxedValue = Deserialize(value, SettingType);
+        public void SetSerializedValue(string value)
+        {
+            object parsed;
+            try { parsed = Deserialize(value, SettingType); }
+            catch (Exception e)
+            {
+                Logging.Logger.Write(Logging.LogLevel.Warning, "BepInEx", $"Value \"{value}\" of setting {Definition} could not be parsed and will be ignored: {e.Message}");
+                return;
+            }
+            BoxedValue = parsed;
+        }
 
         internal static string Serialize(object value) => value switch
         {
@@ -150,11 +161,7 @@ namespace BepInEx.Configuration
 
             var entry = new ConfigEntry<T>(this, definition, defaultValue, configDescription ?? ConfigDescription.Empty);
             _entries[definition] = entry;
-            if (_orphans.Remove(definition, out string? saved))
-            {
-                try { entry.SetSerializedValue(saved); }
-                catch (Exception) { /* an unreadable saved value leaves the default in force */ }
-            }
+            if (_orphans.Remove(definition, out string? saved)) entry.SetSerializedValue(saved);
             if (SaveOnConfigSet) Save();
             return entry;
         }

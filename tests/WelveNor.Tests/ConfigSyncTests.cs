@@ -50,6 +50,18 @@ namespace WelveNor.Tests
         }
 
         [Fact]
+        public void AnUnreadableValueTheJoinedClientSetsIsIgnoredWithAWarning()
+        {
+            Game game = JoinedClient();
+            game.Run(SetResetVersion + "soon", "frames 1", "log");
+            Assert.Equal(3, Config.QuestResetVersion.Value);
+            Assert.Contains("could not be parsed and will be ignored", game.Output.ToString());
+
+            game.Run("leave");
+            Assert.Equal(1, Config.QuestResetVersion.Value);
+        }
+
+        [Fact]
         public void AJoiningClientGetsTheServersHigherResetVersionAndItsQuestProgressIsReset()
         {
             var game = new Game();
