@@ -1,11 +1,13 @@
 // The host's session: starts the plug-in as BepInEx does and runs the typed commands.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using BepInEx;
+using BepInEx.Configuration;
 using HarmonyLib;
 using TMPro;
 using UnityEngine;
@@ -199,6 +201,7 @@ namespace WelveNor.Host
         private const float PlayerHitDamage = 4f;
         private readonly Dictionary<long, List<long>> _peersOf = new();
         private readonly Dictionary<long, Player> _playerOf = new();
+        private readonly Dictionary<long, List<(object Value, object? Kept)>> _settingsOf = new();
 
         /// <summary>
         /// The local player leaves and the character enters the world, as when the game spawns the
@@ -224,29 +227,38 @@ namespace WelveNor.Host
 
         /// <summary>
         /// The plug-in's settings are one set per process, so the host acting as another peer swaps
-        /// that peer's state in: its peer id, role and peers, and its own config file, which BepInEx
-        /// then reads again. Each peer's file is kept beside the plug-in's as peer&lt;n&gt;.cfg.
-        /// Each peer is a game with its own local player (a new peer's character has the peer's id,
-        /// and is spawned once the host acts as that peer, which so owns it); the others' players
-        /// stay in the world as remote ones.
+        /// that peer's state in: its peer id, role and peers, and its own settings. These are the
+        /// values in force and a joined client's own values kept aside (the server sync's
+        /// LocalBaseValue), put away for the peer left and put back for the peer acted as while the
+        /// game is no server, so they raise no sync of their own. A peer acted as for the first time
+        /// reads its config file, kept beside the plug-in's as peer&lt;n&gt;.cfg, or else the one of
+        /// the peer left. Each peer is a game with its own local player (a new peer's character has
+        /// the peer's id, and is spawned once the host acts as that peer, which so owns it); the
+        /// others' players stay in the world as remote ones.
         /// </summary>
         private void ActAs(long uid, bool server)
         {
             string PeerFile(long peer) => Path.Combine(Path.GetDirectoryName(ConfigFile)!, $"peer{peer}.cfg");
+            List<Traverse> entries = Traverse.Create<WelveNorPlugin>().Field("configSync").Field<IList>("allConfigs").Value.Cast<object>().Select(Traverse.Create).ToList();
             Plugin.Config.Save();
             File.Copy(ConfigFile, PeerFile(ZNet.m_localUid), true);
+            _settingsOf[ZNet.m_localUid] = entries.Select(e => (e.Property<ConfigEntryBase>("BaseConfig").Value.BoxedValue, e.Field("LocalBaseValue").GetValue())).ToList();
             _peersOf[ZNet.m_localUid] = ZNet.m_peerIDs.ToList();
             _playerOf[ZNet.m_localUid] = Player.m_localPlayer;
             ZNet.m_localUid = uid;
             Player.m_localPlayer = _playerOf.GetValueOrDefault(uid) ?? SpawnPlayer("Player", uid);
-            ZNet.instance.m_isServer = server;
+            ZNet.instance.m_isServer = false;
             ZNet.m_peerIDs.Clear();
             ZNet.m_peerIDs.AddRange(_peersOf.GetValueOrDefault(uid, new List<long>()));
-            if (File.Exists(PeerFile(uid)))
+            if (File.Exists(PeerFile(uid))) File.Copy(PeerFile(uid), ConfigFile, true);
+            List<(object Value, object? Kept)>? settings = _settingsOf.GetValueOrDefault(uid);
+            for (int i = 0; i < entries.Count; i++)
             {
-                File.Copy(PeerFile(uid), ConfigFile, true);
-                Plugin.Config.Reload();
+                entries[i].Field("LocalBaseValue").SetValue(settings?[i].Kept!);
+                if (settings != null) entries[i].Property<ConfigEntryBase>("BaseConfig").Value.BoxedValue = settings[i].Value;
             }
+            if (settings == null) Plugin.Config.Reload();
+            ZNet.instance.m_isServer = server;
             _out.WriteLine(server ? $"Acting as the server, peer {uid}" : $"Acting as client peer {uid}");
         }
 

@@ -94,10 +94,11 @@ public class ZNet : MonoBehaviour
         if (!m_peerIDs.Contains(uid)) m_peerIDs.Add(uid);
     }
 
-    /// <summary>The game's call when it leaves the server it was connected to: it has no peers any more.</summary>
+    /// <summary>The game's call when it leaves the server it was connected to: it has no peers any more, and gets no more routed calls.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
     public void Shutdown()
     {
         m_peerIDs.Clear();
+        ZRoutedRpc.Forget(m_localUid);
     }
 }

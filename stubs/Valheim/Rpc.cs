@@ -152,6 +152,13 @@ public class ZRoutedRpc
         }
     }
 
+    /// <summary>Stand-in only: a peer that has left gets none of the calls not yet delivered.</summary>
+    internal static void Forget(long peer)
+    {
+        foreach (RoutedCall call in s_pending) call.m_recipients.Remove(peer);
+        s_pending.RemoveAll(call => call.m_recipients.Count == 0);
+    }
+
     /// <summary>Stand-in only: forgets every call not yet delivered.</summary>
     public static void ClearPending() => s_pending.Clear();
 }
