@@ -78,8 +78,6 @@ internal class ConfigSync
 		configSyncs[name] = this;
 	}
 
-	public IEnumerable<OwnConfigEntryBase> AllConfigs => allConfigs;
-
 	public SyncedConfigEntry<T> AddConfigEntry<T>(ConfigEntry<T> configEntry)
 	{
 		if (allConfigs.FirstOrDefault(c => c.BaseConfig == configEntry) is SyncedConfigEntry<T> existing)
@@ -227,16 +225,7 @@ internal class ConfigSync
 		return false;
 	}
 
-	internal void AddCustomValue(CustomSyncedValueBase customValue)
-	{
-		if (allCustomValues.Any(v => v.Identifier == customValue.Identifier))
-		{
-			throw new InvalidOperationException($"Duplicate custom synced value identifier {customValue.Identifier}");
-		}
-
-		allCustomValues.Add(customValue);
-		allCustomValues.Sort((a, b) => b.Priority.CompareTo(a.Priority));
-	}
+	internal void AddCustomValue(CustomSyncedValueBase customValue) => allCustomValues.Add(customValue);
 }
 
 internal class ConfigurationManagerAttributes

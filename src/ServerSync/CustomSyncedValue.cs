@@ -9,32 +9,12 @@ namespace ServerSync;
 internal abstract class CustomSyncedValueBase
 {
 	public object? LocalBaseValue;
-	public readonly string Identifier;
-	public readonly Type Type;
-	public readonly int Priority;
 	// A value is owned locally until a server's value is put in force.
 	protected bool localIsOwner = true;
-	private object? boxedValue;
 
-	public event Action? ValueChanged;
+	public object? BoxedValue { get; set; }
 
-	public object? BoxedValue
-	{
-		get => boxedValue;
-		set
-		{
-			boxedValue = value;
-			ValueChanged?.Invoke();
-		}
-	}
-
-	protected CustomSyncedValueBase(ConfigSync configSync, string identifier, Type type, int priority)
-	{
-		Priority = priority;
-		Identifier = identifier;
-		Type = type;
-		configSync.AddCustomValue(this);
-	}
+	protected CustomSyncedValueBase(ConfigSync configSync, string identifier, Type type, int priority) => configSync.AddCustomValue(this);
 }
 
 // Synced struct type compatible with ZPackage.First/Read/Write

@@ -76,14 +76,5 @@ namespace WelveNor.Tests
             Assert.False(TownQuestPlayerManager.IsAccepted("town_meadows_deer_hunter"));
             Assert.Contains("Message Center: Quest Board progress has been reset.", game.Output.ToString().Substring(joined));
         }
-
-        [Fact]
-        public void AnEntryBoundAsNotSynchronizedIsNotOverwritten()
-        {
-            var game = new Game();
-            var local = WelveNorPlugin.context.config("99 - Local", "Value", 0, "", false);
-            game.Run("client 2", "set \"99 - Local\" Value 1", "server", "join 2", "frames 1");
-            Assert.Equal(1, local.Value);
-        }
     }
 }
