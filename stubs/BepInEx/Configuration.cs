@@ -32,13 +32,8 @@ namespace BepInEx.Configuration
     public class ConfigDescription
     {
         public string Description { get; }
-        public object[] Tags { get; }
 
-        public ConfigDescription(string description, object? acceptableValues = null, params object[] tags)
-        {
-            Description = description ?? "";
-            Tags = tags ?? Array.Empty<object>();
-        }
+        public ConfigDescription(string description, object? acceptableValues = null, params object[] tags) => Description = description ?? "";
 
         public static ConfigDescription Empty { get; } = new ConfigDescription("");
     }
@@ -134,10 +129,7 @@ namespace BepInEx.Configuration
             else if (saveOnInit) Save();
         }
 
-        public IEnumerable<ConfigDefinition> Keys => _entries.Keys;
-        public ConfigEntryBase this[ConfigDefinition key] => _entries[key];
         public ConfigEntryBase this[string section, string key] => _entries[new ConfigDefinition(section, key)];
-        public bool ContainsKey(ConfigDefinition key) => _entries.ContainsKey(key);
 
         public ConfigEntry<T> Bind<T>(string section, string key, T defaultValue, string description) =>
             Bind(section, key, defaultValue, new ConfigDescription(description));

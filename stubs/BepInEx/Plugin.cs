@@ -1,5 +1,5 @@
 // Stand-in for the BepInEx mod loader's plug-in API: the attribute the loader looks for, the
-// plug-in base class with its config file, logger and plug-in info, and the loader's paths.
+// plug-in base class with its config file and logger, and the loader's paths.
 using System;
 using System.IO;
 using BepInEx.Configuration;
@@ -13,20 +13,12 @@ namespace BepInEx
     {
         public string GUID { get; }
         public string Name { get; }
-        public Version Version { get; }
 
         public BepInPlugin(string GUID, string Name, string Version)
         {
             this.GUID = GUID;
             this.Name = Name;
-            this.Version = new Version(Version);
         }
-    }
-
-    public class PluginInfo
-    {
-        public BepInPlugin Metadata = null!;
-        public object? Instance;
     }
 
     public static class Paths
@@ -37,14 +29,12 @@ namespace BepInEx
 
     public abstract class BaseUnityPlugin : MonoBehaviour
     {
-        public PluginInfo Info { get; }
         public ConfigFile Config { get; }
         protected ManualLogSource Logger { get; }
 
         protected BaseUnityPlugin()
         {
             BepInPlugin metadata = (BepInPlugin)Attribute.GetCustomAttribute(GetType(), typeof(BepInPlugin))!;
-            Info = new PluginInfo { Metadata = metadata, Instance = this };
             Config = new ConfigFile(Path.Combine(Paths.ConfigPath, metadata.GUID + ".cfg"), true);
             Logger = BepInEx.Logging.Logger.CreateLogSource(metadata.Name);
         }

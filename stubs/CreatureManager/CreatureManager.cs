@@ -104,7 +104,7 @@ namespace CreatureManager
             private static void Postfix(SpawnSystem __instance)
             {
                 foreach (Creature creature in Creature.Registered.Values.Where(c => c.CanSpawn))
-                    __instance.m_spawners.Add(new SpawnSystem.SpawnData { m_name = creature.Prefab.name, m_prefab = creature.Prefab });
+                    __instance.m_spawners.Add(new SpawnSystem.SpawnData { m_prefab = creature.Prefab });
             }
         }
     }

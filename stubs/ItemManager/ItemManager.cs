@@ -50,14 +50,14 @@ namespace ItemManager
         }
     }
 
-    /// <summary>The ingredients of an item's recipe: prefab name, amount per craft, extra amount per upgrade level.</summary>
+    /// <summary>The ingredients of an item's recipe: prefab name and amount per craft (items have no upgrade levels here).</summary>
     public class RequiredResourceList
     {
-        public readonly List<(string ItemName, int Amount, int AmountPerLevel)> Requirements = new List<(string, int, int)>();
+        public readonly List<(string ItemName, int Amount)> Requirements = new List<(string, int)>();
 
         public void Add(string itemName, int amount, int amountPerLevel)
         {
-            Requirements.Add((itemName, amount, amountPerLevel));
+            Requirements.Add((itemName, amount));
         }
     }
 
@@ -114,7 +114,7 @@ namespace ItemManager
             recipe.m_craftingStation = station != null ? station.GetComponent<CraftingStation>() : null;
             recipe.m_minStationLevel = level;
             var resources = new List<Piece.Requirement>();
-            foreach ((string itemName, int amount, int amountPerLevel) in RequiredItems.Requirements)
+            foreach ((string itemName, int amount) in RequiredItems.Requirements)
             {
                 GameObject ingredient = objectDB.GetItemPrefab(itemName);
                 if (ingredient == null)
@@ -122,7 +122,7 @@ namespace ItemManager
                     Debug.LogWarning($"[ItemManager] The recipe of '{Prefab.name}' names the item '{itemName}', which does not exist; it is left out.");
                     continue;
                 }
-                resources.Add(new Piece.Requirement { m_resItem = ingredient.GetComponent<ItemDrop>(), m_amount = amount, m_amountPerLevel = amountPerLevel });
+                resources.Add(new Piece.Requirement { m_resItem = ingredient.GetComponent<ItemDrop>(), m_amount = amount });
             }
             recipe.m_resources = resources.ToArray();
             return recipe;

@@ -30,16 +30,11 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public void Apply() { }
     }
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; } = new Texture2D(64, 64);
-        public Rect rect { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
-            new Sprite { texture = texture, rect = rect, name = texture.name };
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => Create(texture, rect, pivot);
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { name = texture.name };
     }
 
     public class Shader : Object
@@ -47,22 +42,17 @@ namespace UnityEngine
         /// <summary>Stand-in only: a bundle's shaders are stubs (not supported, no passes), the game's are working.</summary>
         public bool isSupported { get; set; } = true;
         public int passCount { get; set; } = 1;
-        internal static readonly List<Shader> Loaded = new();
-        public static Shader? Find(string name) => Loaded.FirstOrDefault(s => s && s.name == name && s.isSupported);
     }
 
     public class Material : Object
     {
         public Shader shader { get; set; }
-        public Color color { get; set; } = Color.white;
         public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) { shader = source.shader; name = source.name; color = source.color; }
     }
 
     public static class Resources
     {
         public static T[] FindObjectsOfTypeAll<T>() where T : Object => Object.FindAll<T>(true, true).ToArray();
-        public static T? Load<T>(string path) where T : Object => null;
         public static T GetBuiltinResource<T>(string path) where T : Object
         {
             var existing = Object.FindAll<T>(true, true).FirstOrDefault(o => o.name == path);
@@ -97,7 +87,6 @@ namespace UnityEngine
         public bool Contains(string name) => _assets.ContainsKey(name);
 
         public T LoadAsset<T>(string name) where T : Object => (T)LoadAsset(name, typeof(T))!;
-        public Object? LoadAsset(string name) => LoadAsset(name, typeof(Object));
         public Object? LoadAsset(string name, Type type)
         {
             if (!_assets.TryGetValue(name, out Object? asset)) return null;
@@ -151,7 +140,6 @@ namespace UnityEngine
                     case "shader":
                         bool stub = line.Words.Contains("stub");
                         var shader = new Shader { name = assetName, isSupported = !stub, passCount = stub ? 0 : 1 };
-                        Shader.Loaded.Add(shader);
                         _assets["shader:" + assetName] = shader;
                         break;
                     case "material":

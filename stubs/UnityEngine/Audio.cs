@@ -1,6 +1,6 @@
-// Stand-in for Unity's audio: AudioSource (the clip it plays, its volume and the mixer group it
-// outputs to), AudioClip, and UnityEngine.Audio's AudioMixerGroup. Nothing is heard: a source
-// keeps what it plays, and a sound has no length, so a source plays until it is stopped.
+// Stand-in for Unity's audio: AudioSource (the mixer group it outputs to and whether it plays),
+// AudioClip, and UnityEngine.Audio's AudioMixerGroup. Nothing is heard: a source keeps whether it
+// plays, and a sound has no length, so a source plays until it is stopped.
 using System.Runtime.CompilerServices;
 using UnityEngine.Audio;
 
@@ -13,8 +13,6 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
-        public AudioClip clip { get; set; }
-        public float volume { get; set; } = 1f;
         public bool isPlaying { get; private set; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]

@@ -9,11 +9,8 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object? message) => Application.Raise(message?.ToString() ?? "Null", LogType.Log);
-        public static void Log(object? message, Object? context) => Log(message);
         public static void LogWarning(object? message) => Application.Raise(message?.ToString() ?? "Null", LogType.Warning);
-        public static void LogWarning(object? message, Object? context) => LogWarning(message);
         public static void LogError(object? message) => Application.Raise(message?.ToString() ?? "Null", LogType.Error);
-        public static void LogError(object? message, Object? context) => LogError(message);
         public static void LogException(Exception exception) => Application.Raise(exception.ToString(), LogType.Exception);
     }
 
@@ -22,7 +19,6 @@ namespace UnityEngine
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
 
         public static event LogCallback? logMessageReceived;
-        public static string version => "0.0.0";
 
         internal static void Raise(string message, LogType type)
         {

@@ -63,10 +63,6 @@ namespace UnityEngine
         public static T[] FindObjectsByType<T>(FindObjectsInactive inactive, FindObjectsSortMode sortMode) where T : Object =>
             FindAll<T>(inactive == FindObjectsInactive.Include).ToArray();
         public static T[] FindObjectsOfType<T>() where T : Object => FindAll<T>(false).ToArray();
-        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object => FindAll<T>(includeInactive).ToArray();
-        public static T? FindObjectOfType<T>() where T : Object => FindAll<T>(false).FirstOrDefault();
-        public static T? FindFirstObjectByType<T>() where T : Object => FindAll<T>(false).FirstOrDefault();
-        public static T? FindAnyObjectByType<T>() where T : Object => FindAll<T>(false).FirstOrDefault();
 
         /// <summary>Scene objects of a type (not assets), active ones unless asked otherwise.</summary>
         internal static IEnumerable<T> FindAll<T>(bool includeInactive, bool includeAssets = false) where T : Object =>
@@ -82,10 +78,8 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => (T)CloneObject(original, null, null);
         public static T Instantiate<T>(T original, Transform? parent) where T : Object => (T)CloneObject(original, parent, null);
-        public static T Instantiate<T>(T original, Transform? parent, bool worldPositionStays) where T : Object => (T)CloneObject(original, parent, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)CloneObject(original, null, position);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform? parent) where T : Object => (T)CloneObject(original, parent, position);
-        public static Object Instantiate(Object original) => CloneObject(original, null, null);
 
         private static Object CloneObject(Object original, Transform? parent, Vector3? position)
         {
@@ -167,7 +161,6 @@ namespace UnityEngine
         internal readonly List<Component> m_components = new();
         private bool _activeSelf = true;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, Array.Empty<Type>()) { }
 
         public GameObject(string name, params Type[] components)
@@ -181,12 +174,10 @@ namespace UnityEngine
         }
 
         public Transform transform { get; private set; }
-        public GameObject gameObject => this;
         public bool activeSelf => _activeSelf;
         public bool activeInHierarchy => _activeSelf && !IsAsset && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
-        public bool CompareTag(string t) => tag == t;
 
         /// <summary>Stand-in only: true for a prefab asset (from a bundle or the game's data), which is in no scene and never wakes.</summary>
         public bool IsAsset => m_isAsset || transform.parent is not null && transform.parent.gameObject.IsAsset;
@@ -226,22 +217,11 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
         public Component? GetComponent(Type type) => m_components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.m_destroyed);
-        public Component? GetComponent(string type) => m_components.FirstOrDefault(c => c.GetType().Name == type && !c.m_destroyed);
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T))!;
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null && (component as Object) != null;
-        }
         public T[] GetComponents<T>() => m_components.Where(c => c is T && !c.m_destroyed).Cast<T>().ToArray();
-        public Component[] GetComponents(Type type) => m_components.Where(c => type.IsInstanceOfType(c) && !c.m_destroyed).ToArray();
 
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault()!;
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => DescendantsAndSelf(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
-        public Component? GetComponentInChildren(Type type, bool includeInactive = false) =>
-            DescendantsAndSelf(includeInactive).Select(g => g.GetComponent(type)).FirstOrDefault(c => c is not null);
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) =>
-            DescendantsAndSelf(includeInactive).SelectMany(g => g.GetComponents(type)).ToArray();
         public T GetComponentInParent<T>(bool includeInactive = false)
         {
             for (Transform? t = transform; t is not null; t = t.parent)
@@ -250,12 +230,6 @@ namespace UnityEngine
                 if (c != null && (c as Object) != null) return c;
             }
             return default!;
-        }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            for (Transform? t = transform; t is not null; t = t.parent) list.AddRange(t.gameObject.GetComponents<T>());
-            return list.ToArray();
         }
 
         internal IEnumerable<GameObject> DescendantsAndSelf(bool includeInactive)
@@ -266,8 +240,6 @@ namespace UnityEngine
                 foreach (GameObject g in child.gameObject.DescendantsAndSelf(includeInactive))
                     yield return g;
         }
-
-        public void SendMessage(string methodName, object? value = null) { foreach (var mb in GetComponents<MonoBehaviour>()) mb.CallMessage(methodName, value); }
 
         public static GameObject? Find(string name) =>
             FindAll<GameObject>(false).FirstOrDefault(g => g.name == name || g.HierarchyPath().EndsWith("/" + name) || g.HierarchyPath() == name);
@@ -325,11 +297,7 @@ namespace UnityEngine
     {
         public Type[] Types { get; }
         public RequireComponent(Type type) => Types = new[] { type };
-        public RequireComponent(Type type, Type type2) => Types = new[] { type, type2 };
     }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class DisallowMultipleComponent : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class DefaultExecutionOrder : Attribute
@@ -337,15 +305,6 @@ namespace UnityEngine
         public int order { get; }
         public DefaultExecutionOrder(int order) => this.order = order;
     }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
 
     public class Component : Object
     {
@@ -355,20 +314,11 @@ namespace UnityEngine
         public GameObject gameObject => _gameObject;
         public Transform transform => _gameObject.transform;
         public override string name { get => _gameObject?.name ?? ""; set { if (_gameObject != null) _gameObject.name = value; } }
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
-        public bool CompareTag(string t) => gameObject.tag == t;
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component? GetComponent(Type type) => gameObject.GetComponent(type);
-        public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
-        public T[] GetComponents<T>() => gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
-        public Component? GetComponentInChildren(Type type, bool includeInactive = false) => gameObject.GetComponentInChildren(type, includeInactive);
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => gameObject.GetComponentsInChildren(type, includeInactive);
         public T GetComponentInParent<T>(bool includeInactive = false) => gameObject.GetComponentInParent<T>(includeInactive);
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => gameObject.GetComponentsInParent<T>(includeInactive);
-        public void SendMessage(string methodName, object? value = null) => gameObject.SendMessage(methodName, value);
     }
 
     public class Behaviour : Component
@@ -398,7 +348,6 @@ namespace UnityEngine
         private Vector3 _localPosition;
 
         public Transform? parent { get => _parent; set => SetParent(value); }
-        public Transform root => _parent is null ? this : _parent.root;
         public int childCount => m_children.Count;
         public Transform GetChild(int index) => m_children[index];
         public Vector3 position
@@ -409,10 +358,6 @@ namespace UnityEngine
         public Quaternion rotation { get; set; } = Quaternion.identity;
         public Quaternion localRotation { get; set; } = Quaternion.identity;
         public Vector3 localScale { get; set; } = Vector3.one;
-        public Vector3 eulerAngles { get; set; }
-        public Vector3 forward => Vector3.forward;
-        public Vector3 right => Vector3.right;
-        public Vector3 up => Vector3.up;
 
         public void SetParent(Transform? newParent) => SetParent(newParent, true);
         public void SetParent(Transform? newParent, bool worldPositionStays)
@@ -464,6 +409,5 @@ namespace UnityEngine
     public class ScriptableObject : Object
     {
         public static T CreateInstance<T>() where T : ScriptableObject => (T)Activator.CreateInstance(typeof(T), true)!;
-        public static ScriptableObject CreateInstance(Type type) => (ScriptableObject)Activator.CreateInstance(type, true)!;
     }
 }

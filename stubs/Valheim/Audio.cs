@@ -11,8 +11,6 @@ public class MusicMan : MonoBehaviour
     public class NamedMusic
     {
         public string m_name = "";
-        public AudioClip[] m_clips = new AudioClip[0];
-        public float m_volume = 1f;
     }
 
     public static MusicMan instance;
@@ -53,8 +51,6 @@ public class MusicMan : MonoBehaviour
         if (m_queuedMusic == null) return;
         m_currentMusic = m_queuedMusic;
         m_queuedMusic = null;
-        m_musicSource.clip = m_currentMusic.m_clips.Length > 0 ? m_currentMusic.m_clips[0] : null;
-        m_musicSource.volume = m_currentMusic.m_volume;
         m_musicSource.Play();
     }
 
@@ -83,11 +79,7 @@ public class MusicLocation : MonoBehaviour
     {
         bool inside = Player.m_localPlayer != null &&
             Vector3.Distance(transform.position, Player.m_localPlayer.transform.position) <= m_radius;
-        if (inside && !m_audioSource.isPlaying)
-        {
-            m_audioSource.volume = volume;
-            m_audioSource.Play();
-        }
+        if (inside && !m_audioSource.isPlaying) m_audioSource.Play();
         else if (!inside && m_audioSource.isPlaying) m_audioSource.Stop();
     }
 }

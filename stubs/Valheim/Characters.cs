@@ -22,16 +22,12 @@ public partial class Character : MonoBehaviour
 
     public virtual bool IsPlayer() => false;
     public float GetHealth() => m_health;
-    public string GetHoverName() => Localization.instance.Localize(m_name);
 
     /// <summary>Shows a message to this character; only the local player has a HUD to show it on.</summary>
     public virtual void Message(MessageHud.MessageType type, string msg, int amount = 0, Sprite icon = null)
     {
         if (this == Player.m_localPlayer && MessageHud.instance != null)
-        {
-            if (type == MessageHud.MessageType.TopLeft) MessageHud.instance.QueueUnlockMsg(icon, msg, "");
             MessageHud.instance.ShowMessage(type, msg, amount, icon);
-        }
     }
 }
 
@@ -55,7 +51,6 @@ public partial class Player : Humanoid
     public static readonly List<Player> s_players = new List<Player>();
     public long m_playerID;
     public string m_playerName = "Player";
-    public CraftingStation m_currentStation;
 
     protected override void Awake()
     {

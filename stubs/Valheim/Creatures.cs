@@ -23,7 +23,6 @@ public class SpawnSystem : MonoBehaviour
     [Serializable]
     public class SpawnData
     {
-        public string m_name = "";
         public bool m_enabled = true;
         public GameObject m_prefab;
     }

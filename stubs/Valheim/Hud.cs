@@ -22,8 +22,6 @@ public class MessageHud : MonoBehaviour
         string message = Localization.instance.Localize(text) + (amount > 1 ? " x" + amount : "");
         m_shown.Add(type + ": " + message);
     }
-
-    public void QueueUnlockMsg(Sprite icon, string topic, string description) { }
 }
 
 public class Localization

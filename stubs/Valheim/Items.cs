@@ -55,7 +55,6 @@ public struct Vector2i
 
 public class Inventory
 {
-    public string m_name;
     public int m_width;
     public int m_height;
     public List<ItemDrop.ItemData> m_inventory = new List<ItemDrop.ItemData>();
@@ -63,7 +62,6 @@ public class Inventory
 
     public Inventory(string name, Sprite bkg, int w, int h)
     {
-        m_name = name;
         m_width = w;
         m_height = h;
     }
@@ -120,15 +118,6 @@ public class Inventory
     public bool RemoveItem(ItemDrop.ItemData item)
     {
         if (!m_inventory.Remove(item)) return false;
-        Changed();
-        return true;
-    }
-
-    public bool RemoveItem(ItemDrop.ItemData item, int amount)
-    {
-        if (!m_inventory.Contains(item)) return false;
-        item.m_stack -= Math.Min(amount, item.m_stack);
-        if (item.m_stack <= 0) m_inventory.Remove(item);
         Changed();
         return true;
     }

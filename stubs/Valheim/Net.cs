@@ -11,7 +11,6 @@ public struct ZDOID : IEquatable<ZDOID>
     public long UserID;
     public uint ID;
     public ZDOID(long userID, uint id) { UserID = userID; ID = id; }
-    public static ZDOID None => default;
     public bool Equals(ZDOID other) => UserID == other.UserID && ID == other.ID;
     public override bool Equals(object obj) => obj is ZDOID other && Equals(other);
     public override int GetHashCode() => HashCode.Combine(UserID, ID);
@@ -25,7 +24,6 @@ public class ZDO
     private static uint s_nextId = 1;
     public ZDOID m_uid;
     private readonly long m_owner;
-    private readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
 
     public ZDO(long owner)
     {
@@ -34,10 +32,6 @@ public class ZDO
     }
 
     public long GetOwner() => m_owner;
-    public bool IsOwner() => ZNet.instance == null || m_owner == ZNet.GetUID();
-    public void Set(string name, object value) => m_values[name] = value;
-    public int GetInt(string name, int defaultValue = 0) => m_values.TryGetValue(name, out object v) ? (int)v : defaultValue;
-    public string GetString(string name, string defaultValue = "") => m_values.TryGetValue(name, out object v) ? (string)v : defaultValue;
 }
 
 public class ZNetView : MonoBehaviour
@@ -52,7 +46,6 @@ public class ZNetView : MonoBehaviour
 
     public ZDO GetZDO() => m_zdo;
     public bool IsValid() => m_zdo != null;
-    public bool IsOwner() => m_zdo != null && m_zdo.IsOwner();
 }
 
 public class ZNet : MonoBehaviour

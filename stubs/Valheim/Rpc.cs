@@ -52,7 +52,6 @@ public class ZPackage
     public Vector3 ReadVector3() => new Vector3(m_reader.ReadSingle(), m_reader.ReadSingle(), m_reader.ReadSingle());
 
     public byte[] GetArray() => m_stream.ToArray();
-    public int Size() => (int)m_stream.Length;
 
     /// <summary>Writes a value of one of the types a routed call carries.</summary>
     internal void WriteObject(object value)
@@ -118,15 +117,11 @@ public class ZRoutedRpc
         Frames.BeforeUpdate += DeliverPending;
     }
 
-    public void Register(string name, Action<long> f) => Add(name, f, Type.EmptyTypes);
     public void Register<T>(string name, Action<long, T> f) => Add(name, f, new[] { typeof(T) });
     public void Register<T, U>(string name, Action<long, T, U> f) => Add(name, f, new[] { typeof(T), typeof(U) });
     public void Register<T, U, V>(string name, Action<long, T, U, V> f) => Add(name, f, new[] { typeof(T), typeof(U), typeof(V) });
-    public void Register<T, U, V, B>(string name, Action<long, T, U, V, B> f) => Add(name, f, new[] { typeof(T), typeof(U), typeof(V), typeof(B) });
 
     private void Add(string name, Delegate handler, Type[] types) => m_functions[name.GetStableHashCode()] = (types, handler);
-
-    public void InvokeRoutedRPC(string methodName, params object[] parameters) => InvokeRoutedRPC(Everybody, methodName, parameters);
 
     public void InvokeRoutedRPC(long targetPeerID, string methodName, params object[] parameters)
     {

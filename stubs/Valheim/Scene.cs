@@ -43,7 +43,6 @@ public class ZNetScene : MonoBehaviour
     private void OnDestroy() { if (instance == this) instance = null; }
 
     public GameObject GetPrefab(string name) => m_namedPrefabs.TryGetValue(name.GetStableHashCode(), out GameObject prefab) ? prefab : null;
-    public GameObject GetPrefab(int hash) => m_namedPrefabs.TryGetValue(hash, out GameObject prefab) ? prefab : null;
 }
 
 public class ObjectDB : MonoBehaviour
@@ -70,14 +69,12 @@ public class ObjectDB : MonoBehaviour
     }
 
     public GameObject GetItemPrefab(string name) => m_itemByHash.TryGetValue(name.GetStableHashCode(), out GameObject item) ? item : null;
-    public GameObject GetItemPrefab(int hash) => m_itemByHash.TryGetValue(hash, out GameObject item) ? item : null;
 }
 
 public class Recipe : ScriptableObject
 {
     public ItemDrop m_item;
     public int m_amount = 1;
-    public bool m_enabled = true;
     public CraftingStation m_craftingStation;
     public int m_minStationLevel = 1;
     public Piece.Requirement[] m_resources = new Piece.Requirement[0];
@@ -90,7 +87,6 @@ public class Piece : MonoBehaviour
     {
         public ItemDrop m_resItem;
         public int m_amount = 1;
-        public int m_amountPerLevel = 1;
     }
 }
 
@@ -98,14 +94,9 @@ public class CraftingStation : MonoBehaviour, Interactable
 {
     public string m_name = "";
 
-    /// <summary>Opens the station for a player: the game shows its crafting panel; here the station becomes the player's current one.</summary>
+    /// <summary>Opens the station for a player: the game shows its crafting panel, which is not drawn here.</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public bool Interact(Humanoid user, bool repeat, bool alt)
-    {
-        if (repeat || !(user is Player player)) return false;
-        player.m_currentStation = this;
-        return true;
-    }
+    public bool Interact(Humanoid user, bool repeat, bool alt) => !repeat && user is Player;
 
     public bool UseItem(Humanoid user, ItemDrop.ItemData item) => false;
 }

@@ -302,16 +302,9 @@ public class StoreGui : MonoBehaviour
 
 public class UITooltip : MonoBehaviour
 {
-    public string m_topic = "";
     public string m_text = "";
-    public RectTransform m_anchor;
 
-    public void Set(string topic, string text, RectTransform anchor = null, Vector2 offset = default)
-    {
-        m_topic = topic;
-        m_text = text;
-        m_anchor = anchor;
-    }
+    public void Set(string topic, string text, RectTransform anchor = null, Vector2 offset = default) => m_text = text;
 }
 
 public class ScrollRectEnsureVisible : MonoBehaviour

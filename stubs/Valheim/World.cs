@@ -32,18 +32,10 @@ public class ZoneLocation
     public Heightmap.BiomeArea m_biomeArea = Heightmap.BiomeArea.Everything;
     public int m_quantity;
     public bool m_prioritized;
-    public bool m_centerFirst;
     public bool m_unique;
     public string m_group = "";
-    public float m_minDistanceFromSimilar;
-    public bool m_iconAlways;
     /// <summary>Stand-in only: the map icon shown for the placed location (the game keeps it with the minimap).</summary>
     public Sprite m_icon;
-    public bool m_randomRotation;
-    public bool m_snapToWater;
-    public bool m_clearArea;
-    public float m_minTerrainDelta, m_maxTerrainDelta;
-    public float m_forestThresholdMin, m_forestThresholdMax;
     public float m_minDistance, m_maxDistance;
     public float m_minAltitude, m_maxAltitude;
 }
