@@ -11,6 +11,8 @@
 //       + <listField> [field=value]   appends an element of a list field of the component
 //   sprite <name> | texture <name> [w h] | shader <name> [stub] | material <name> <shader>
 //   audioclip <name> | mixergroup <name>
+// Every item of the game has an icon: an ItemDrop whose line sets no m_itemData.m_shared.m_icons
+// gets a blank sprite "<prefab>_icon".
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -168,6 +170,13 @@ namespace UnityEngine
                 Type type = FindType(child.Words[0]);
                 Component component = type == typeof(Transform) ? go.transform : go.GetComponent(type) ?? go.AddComponent(type);
                 fills.Add(() => Fill(component, child.Words.Skip(1)));
+                // An item whose line names no icon gets a blank one (see the format above).
+                if (type.Name == "ItemDrop" && !child.Words.Any(w => w.StartsWith("m_itemData.m_shared.m_icons=")))
+                {
+                    string icon = go.name + "_icon";
+                    _assets[icon] = new Sprite { name = icon };
+                    fills.Add(() => SetMember(component, "m_itemData.m_shared.m_icons", "@" + icon));
+                }
                 foreach (Line element in child.Children.Where(c => c.Words[0] == "+"))
                     fills.Add(() => AddElement(component, element.Words));
             }

@@ -29,7 +29,7 @@ namespace WelveNor.Tests
             Assert.Equal(2, Held("TrophyDeer"));
             Assert.Equal(2, Held("Coins"));
             string output = game.Output.ToString();
-            Assert.Contains("> 1. Deer trophy  2 [coin]", output);
+            Assert.Contains("> 1. Deer trophy  2 [Coins_icon]", output);
             Assert.DoesNotContain("(greyed)", output);
             Assert.Contains("Message TopLeft: Sold Deer trophy x1 for 2 Coins", output);
         }
@@ -41,7 +41,7 @@ namespace WelveNor.Tests
             game.Run("click Sell", "show");
             Assert.Empty(Player.m_localPlayer.GetInventory().GetAllItems());
             string output = game.Output.ToString();
-            Assert.Contains("Deer trophy  2 [coin]  (greyed)", output);
+            Assert.Contains("Deer trophy  2 [Coins_icon]  (greyed)", output);
             Assert.Contains("Sell can't be clicked now", output);
             Assert.Contains("[Sell: disabled, Missing requirement]", output);
         }
