@@ -20,7 +20,7 @@ namespace WelveNor.Core
             // Ensure Trader exists for ReverseTrader to work with
             var trader = prefab.GetComponent<Trader>();
             // This is true only when this call adds the Trader. A repeated call on the same prefab
-            // finds that Trader and records false.
+            // finds that Trader and keeps the flag the first call stored.
             bool traderAddedByMod = false;
             if (trader == null)
             {
@@ -47,7 +47,7 @@ namespace WelveNor.Core
             trader.m_items.Clear();
 
             // Store whether we added this trader
-            reverseTrader.m_traderAddedByMod = traderAddedByMod;
+            reverseTrader.m_traderAddedByMod |= traderAddedByMod;
 
             return reverseTrader;
         }

@@ -12,8 +12,8 @@ namespace WelveNor.Patches
     public static class MusicLocationTracker
     {
         /// <summary>
-        /// Static, so entries last for the whole process. Destroyed locations compare equal to null
-        /// in Unity and are skipped in the check below.
+        /// Static, so entries last until a later Register drops them. Destroyed locations compare
+        /// equal to null in Unity and are skipped in the check below.
         /// </summary>
         private static readonly HashSet<MusicLocation> activeMusicLocations = new HashSet<MusicLocation>();
 
@@ -22,7 +22,9 @@ namespace WelveNor.Patches
         /// </summary>
         public static void Register(MusicLocation location)
         {
-            // A repeated Add of the same instance is ignored by the HashSet.
+            // Locations destroyed since, as their zones unloaded, are dropped here. A repeated Add
+            // of the same instance is ignored by the HashSet.
+            activeMusicLocations.RemoveWhere(l => l == null);
             activeMusicLocations.Add(location);
         }
 

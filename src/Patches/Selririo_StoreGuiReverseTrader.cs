@@ -731,6 +731,11 @@ namespace WelveNor.Patches
 
         UpdateSqueeCurrencyDisplay(instance);
       }
+      else
+      {
+        // The reward did not fit, so the items taken for it are given back.
+        AddItemCompatible(inventory, selectedPurchase.m_itemName, selectedPurchase.m_amount, itemDrop.m_itemData.m_quality, itemDrop.m_itemData.m_variant, 0L, "");
+      }
     }
   }
 }

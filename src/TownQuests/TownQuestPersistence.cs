@@ -767,6 +767,10 @@ namespace WelveNor.TownQuests
                     "[TownQuestBoard] Could not load quest " +
                     $"progress: {ex}"
                 );
+
+                // With no path, SaveNow writes nothing, so the file that could not be read keeps
+                // its progress.
+                _loadedFilePath = "";
             }
         }
 

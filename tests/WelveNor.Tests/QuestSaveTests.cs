@@ -20,6 +20,10 @@ namespace WelveNor.Tests
             return game;
         }
 
+        // The save folder is fixed at its first use in a process: here, in the first test's config folder.
+        private static string SaveFolder =>
+            (string)typeof(TownQuestPersistence).GetField("SaveDirectory", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!;
+
         [Fact]
         public void InTheNextRunTheCharactersQuestCountAndCooldownAreBackButNotForAnotherCharacter()
         {
@@ -45,12 +49,24 @@ namespace WelveNor.Tests
             Assert.False(TownQuestPlayerManager.IsAccepted(FlintGatherer));
             Assert.Equal(0, TownQuestPersistence.GetCooldownRemaining(DeerHunter));
 
-            // The save folder is fixed at its first use in a process: here, in the first test's config folder.
-            var folder = (string)typeof(TownQuestPersistence).GetField("SaveDirectory", BindingFlags.NonPublic | BindingFlags.Static)!.GetValue(null)!;
-            string saved = File.ReadAllText(Path.Combine(folder, $"Ann_7_World_{world}.tqsave"));
+            string saved = File.ReadAllText(Path.Combine(SaveFolder, $"Ann_7_World_{world}.tqsave"));
             Assert.Contains("RESETVERSION|2", saved);
             Assert.DoesNotContain("PROGRESS|", saved);
             Assert.DoesNotContain("COOLDOWN|", saved);
+        }
+
+        [Fact]
+        public void ASaveThatCannotBeReadIsNotOverwritten()
+        {
+            long world = DateTime.UtcNow.Ticks;
+            var next = new Game(AnnWithAQuestAndACooldown(world).ConfigPath);
+            string path = Path.Combine(SaveFolder, $"Ann_7_World_{world}.tqsave");
+            using (new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                next.Run($"world {world}", "character Ann 7", "place Toski_campNoTree", "interact Golden_Dragon_Selririo", "click \"Deer Hunter\"");
+            Assert.True(TownQuestPlayerManager.IsAccepted(DeerHunter));
+            string saved = File.ReadAllText(path);
+            Assert.Contains("COOLDOWN|", saved);
+            Assert.Contains("|3|0|1|0|0|", saved);
         }
 
         [Fact]

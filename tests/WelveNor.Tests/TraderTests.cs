@@ -47,6 +47,15 @@ namespace WelveNor.Tests
         }
 
         [Fact]
+        public void ARewardThatNoLongerFitsGivesTheSoldItemsBack()
+        {
+            var game = AtSquee("TrophyDeer,1,Coins,2", "give TrophyDeer 3", "give Flint 1500");
+            game.Run("select 1", "give Flint 50", "click Sell");
+            Assert.Equal(3, Held("TrophyDeer"));
+            Assert.Equal(0, Held("Coins"));
+        }
+
+        [Fact]
         public void AnOfferBehindAGlobalKeyShowsOnlyOnceTheKeyIsSet()
         {
             var game = AtSquee("TrophyDeer,1,Coins,2 | Silver,1,Coins,5,defeated_eikthyr");
