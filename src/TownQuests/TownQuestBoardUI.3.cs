@@ -42,12 +42,12 @@ namespace WelveNor.TownQuests
             // cards beneath it.
             text.raycastTarget = false;
 
-            float cardWidth = largeHeader
+            float lineWidth = largeHeader
                 ? QuestCardWidth
                 : 200.0f;
 
             // Left Line
-            GameObject lineLeft = CreateLine(root.transform, cardWidth);
+            GameObject lineLeft = CreateLine(root.transform, lineWidth);
             // A new RectTransform defaults to centre anchors, so each line is re-anchored here.
             // With pivot x at 0, the 16 px offset is measured from the header's left edge.
             RectTransform leftRect = lineLeft.GetComponent<RectTransform>();
@@ -56,7 +56,7 @@ namespace WelveNor.TownQuests
             leftRect.pivot = new Vector2(0.0f, 0.5f);
             leftRect.anchoredPosition = new Vector2(16.0f, 0.0f);
             // Right Line
-            GameObject lineRight = CreateLine(root.transform, cardWidth);
+            GameObject lineRight = CreateLine(root.transform, lineWidth);
             RectTransform rightRect = lineRight.GetComponent<RectTransform>();
             rightRect.anchorMin = new Vector2(1.0f, 0.5f);
             rightRect.anchorMax = new Vector2(1.0f, 0.5f);
@@ -363,22 +363,22 @@ namespace WelveNor.TownQuests
                 StretchToParent(artRect);
             }
 
-            Image art2 = art.AddComponent<Image>();
-            art2.color = Color.white;
-            art2.raycastTarget = false;
-            card.BackgroundArt = art2;
+            Image artImage = art.AddComponent<Image>();
+            artImage.color = Color.white;
+            artImage.raycastTarget = false;
+            card.BackgroundArt = artImage;
 
             Sprite questArt = GetQuestArt(quest);
             if (questArt != null)
             {
-                art2.sprite = questArt;
-                art2.color = Color.white;
-                art2.preserveAspect = false;
+                artImage.sprite = questArt;
+                artImage.color = Color.white;
+                artImage.preserveAspect = false;
             }
             else
             {
                 // With no quest art, a dark fill keeps the card area from showing as plain white.
-                art2.color = new Color(0.12f, 0.11f, 0.09f, 1.0f);
+                artImage.color = new Color(0.12f, 0.11f, 0.09f, 1.0f);
             }
 
             GameObject overlay = new GameObject("DarkOverlay");
@@ -691,10 +691,10 @@ namespace WelveNor.TownQuests
             rewardIconRect.anchoredPosition = largeCard
                 ? new Vector2(-18.0f, -7.0f)
                 : new Vector2(-14.0f, 0.0f);
-            Image rewardIcon2 = rewardIcon.AddComponent<Image>();
-            rewardIcon2.raycastTarget = false;
-            rewardIcon2.preserveAspect = true;
-            card.RewardIcon = rewardIcon2;
+            Image rewardIconImage = rewardIcon.AddComponent<Image>();
+            rewardIconImage.raycastTarget = false;
+            rewardIconImage.preserveAspect = true;
+            card.RewardIcon = rewardIconImage;
             card.RewardText = CreateText(
                 rewardStrip.transform,
                 quest.RewardAmount.ToString(),
@@ -741,12 +741,12 @@ namespace WelveNor.TownQuests
             rewardIcon2Rect.anchoredPosition = largeCard
                 ? new Vector2(54.0f, 6.0f)
                 : new Vector2(38.0f, 5.0f);
-            Image rewardIcon22Image = rewardIcon2Root.AddComponent<Image>();
-            rewardIcon22Image.raycastTarget = false;
-            rewardIcon22Image.preserveAspect = true;
+            Image rewardIcon2Image = rewardIcon2Root.AddComponent<Image>();
+            rewardIcon2Image.raycastTarget = false;
+            rewardIcon2Image.preserveAspect = true;
             // Slots 2 and 3 start hidden; RefreshRewardDisplay decides which of them to show.
             rewardIcon2Root.SetActive(false);
-            card.RewardIcon2 = rewardIcon22Image;
+            card.RewardIcon2 = rewardIcon2Image;
             card.RewardText2 = CreateText(
                 rewardStrip.transform,
                 "",
@@ -775,11 +775,11 @@ namespace WelveNor.TownQuests
             rewardIcon3Rect.anchoredPosition = largeCard
                 ? new Vector2(126.0f, 6.0f)
                 : new Vector2(90.0f, 5.0f);
-            Image rewardIcon32Image = rewardIcon3Root.AddComponent<Image>();
-            rewardIcon32Image.raycastTarget = false;
-            rewardIcon32Image.preserveAspect = true;
+            Image rewardIcon3Image = rewardIcon3Root.AddComponent<Image>();
+            rewardIcon3Image.raycastTarget = false;
+            rewardIcon3Image.preserveAspect = true;
             rewardIcon3Root.SetActive(false);
-            card.RewardIcon3 = rewardIcon32Image;
+            card.RewardIcon3 = rewardIcon3Image;
             card.RewardText3 = CreateText(
                 rewardStrip.transform,
                 "",
