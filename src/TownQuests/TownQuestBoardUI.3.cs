@@ -419,8 +419,7 @@ namespace WelveNor.TownQuests
             // ones.
             if (largeCard)
             {
-                QuestCardPressEffect pressEffect = root.AddComponent< QuestCardPressEffect>();
-                card.PressEffect = pressEffect;
+                card.PressEffect = root.AddComponent< QuestCardPressEffect>();
             }
 
             // The listeners capture only the quest id string, not the quest object.
@@ -852,8 +851,7 @@ namespace WelveNor.TownQuests
             card.ActionButton = actionButton;
             card.ActionButtonText = actionText;
 
-            ClaimRewardButtonEffect claimEffect = action.AddComponent< ClaimRewardButtonEffect>();
-            card.ClaimRewardEffect = claimEffect;
+            card.ClaimRewardEffect = action.AddComponent< ClaimRewardButtonEffect>();
 
             // Like the main card button, this plays the click sound before handling, and it passes
             // the captured quest id.
