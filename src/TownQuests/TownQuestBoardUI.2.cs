@@ -1390,14 +1390,14 @@ namespace WelveNor.TownQuests {
           GetThreeColumnStartX(
               centerX,
               QuestCardWidth,
-              9f);
+              QuestCardGap);
 
       for (int i = 0;
           i < 3;
           i++) {
         float cardX =
             startX +
-            i * (QuestCardWidth + 9f);
+            i * (QuestCardWidth + QuestCardGap);
 
         // A locked biome draws locked cards even when quests were found for its slots. The
         // overrides above run on every list regardless of unlock state.
