@@ -53,7 +53,7 @@ namespace WelveNor.TownQuests {
       rect.anchorMin = new Vector2(0.5f, 1f);
       rect.anchorMax = new Vector2(0.5f, 1f);
       rect.pivot = new Vector2(0.5f, 1f);
-      rect.sizeDelta = new Vector2(QuestCardHeight, 30f);
+      rect.sizeDelta = new Vector2(145f, 30f);
       rect.anchoredPosition = anchoredPosition;
 
       image = button.AddComponent<Image>();

@@ -353,9 +353,9 @@ namespace WelveNor.TownQuests
                 artRect.anchorMin = new Vector2(0.5f, 1.0f);
                 artRect.anchorMax = new Vector2(0.5f, 1.0f);
                 artRect.pivot = new Vector2(0.5f, 1.0f);
-                // Art is LargeQuestCardGap narrower than the card and starts 45 px below the top,
+                // Art is 18 px narrower than the card and starts 45 px below the top,
                 // leaving room for the strip and title.
-                artRect.sizeDelta = new Vector2(size.x - LargeQuestCardGap, 215.0f);
+                artRect.sizeDelta = new Vector2(size.x - 18.0f, 215.0f);
                 artRect.anchoredPosition = new Vector2(0.0f, -45.0f);
             }
             else
@@ -502,7 +502,7 @@ namespace WelveNor.TownQuests
                 progressRect.anchorMin = new Vector2(0.5f, 1.0f);
                 progressRect.anchorMax = new Vector2(0.5f, 1.0f);
                 progressRect.pivot = new Vector2(0.5f, 1.0f);
-                progressRect.sizeDelta = new Vector2(size.x - 38.0f, LargeQuestCardGap);
+                progressRect.sizeDelta = new Vector2(size.x - 38.0f, 18.0f);
                 progressRect.anchoredPosition = new Vector2(0.0f, -2.0f);
                 // Starts fully transparent and inactive. Only the press effect is handed this
                 // text, and only on large cards.
@@ -550,7 +550,7 @@ namespace WelveNor.TownQuests
                 "",
                 largeCard
                     ? Vector2.zero
-                    : new Vector2(9.0f, LargeQuestCardGap),
+                    : new Vector2(9.0f, 18.0f),
                 largeCard
                     ? Vector2.zero
                     : new Vector2(-18.0f, 17.0f),
