@@ -1108,14 +1108,14 @@ namespace WelveNor.TownQuests
             card.CooldownText.text =
                 countdown + "\nREADY IN";
 
-            float text =
+            float textTone =
                 Mathf.Lerp(1.0f, 0.78f, progress);
 
             card.CooldownText.color =
                 new Color(
-                    text,
-                    text * 0.96f,
-                    text * 0.86f,
+                    textTone,
+                    textTone * 0.96f,
+                    textTone * 0.86f,
                     1f
                 );
         }
