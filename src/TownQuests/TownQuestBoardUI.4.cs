@@ -429,7 +429,7 @@ namespace WelveNor.TownQuests
             rr.anchorMin = new Vector2(0.5f, 0.5f);
             rr.anchorMax = new Vector2(0.5f, 0.5f);
             rr.pivot = new Vector2(0.5f, 0.5f);
-            rr.sizeDelta = new Vector2(470f, BiomeRowStep);
+            rr.sizeDelta = new Vector2(470f, 190f);
             rr.anchoredPosition = Vector2.zero;
 
             Image rootImage = root.AddComponent<Image>();
