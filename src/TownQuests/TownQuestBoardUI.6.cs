@@ -456,7 +456,7 @@ namespace WelveNor.TownQuests
             {
                 // Vector3.Lerp clamps its factor to 1, so a long frame snaps to the target instead
                 // of overshooting.
-                transform.localScale = Vector3.Lerp(transform.localScale, _targetScale, Time.unscaledDeltaTime * LargeQuestCardGap);
+                transform.localScale = Vector3.Lerp(transform.localScale, _targetScale, Time.unscaledDeltaTime * 18f);
 
                 if (InProgressText == null) return;
                 if (!_glowEnabled)
