@@ -429,7 +429,7 @@ namespace WelveNor.TownQuests
             rr.anchorMin = new Vector2(0.5f, 0.5f);
             rr.anchorMax = new Vector2(0.5f, 0.5f);
             rr.pivot = new Vector2(0.5f, 0.5f);
-            rr.sizeDelta = new Vector2(470f, BiomeRowStep);
+            rr.sizeDelta = new Vector2(470f, 190f);
             rr.anchoredPosition = Vector2.zero;
 
             Image rootImage = root.AddComponent<Image>();
@@ -1108,14 +1108,14 @@ namespace WelveNor.TownQuests
             card.CooldownText.text =
                 countdown + "\nREADY IN";
 
-            float text =
+            float textTone =
                 Mathf.Lerp(1.0f, 0.78f, progress);
 
             card.CooldownText.color =
                 new Color(
-                    text,
-                    text * 0.96f,
-                    text * 0.86f,
+                    textTone,
+                    textTone * 0.96f,
+                    textTone * 0.86f,
                     1f
                 );
         }
