@@ -184,7 +184,7 @@ namespace WelveNor.TownQuests
                 // quests.
                 if (_questTrackerPanel == null ||
                     !_questTrackerPanel.activeInHierarchy ||
-                    _questTrackerTotalCount <= 3)
+                    _questTrackerTotalCount <= VisibleQuestTrackerCount)
                 {
                     return;
                 }
@@ -209,7 +209,7 @@ namespace WelveNor.TownQuests
 
                 // Each wheel event moves one entry whatever its size, with wheel down moving
                 // forward. With 5 quests, maxIndex is 2, so the index stays in 0..2.
-                int maxIndex = Mathf.Max(0, _questTrackerTotalCount - 3);
+                int maxIndex = Mathf.Max(0, _questTrackerTotalCount - VisibleQuestTrackerCount);
                 int nextIndex = Mathf.Clamp(_questTrackerScrollIndex + (scroll < 0f ? 1 : -1), 0, maxIndex);
 
                 if (nextIndex != _questTrackerScrollIndex)
