@@ -160,11 +160,11 @@ namespace WelveNor.TownQuests
 
             private void UpdateQuestTrackerToggle()
             {
-                bool leftAlt = Input.GetKey(KeyCode.LeftAlt) || Input.GetKey(KeyCode.RightAlt);
+                bool alt = Input.GetKey(KeyCode.LeftAlt) || Input.GetKey(KeyCode.RightAlt);
 
                 // Alt plus middle click flips the tracker only while the board is closed. The
                 // choice is stored in PlayerPrefs so it survives restarts.
-                if (leftAlt &&
+                if (alt &&
                     Input.GetMouseButtonDown(2) &&
                     Player.m_localPlayer != null &&
                     !IsOpen)
@@ -189,7 +189,7 @@ namespace WelveNor.TownQuests
                     return;
                 }
 
-                bool leftAlt = Input.GetKey(KeyCode.LeftAlt) || Input.GetKey(KeyCode.RightAlt);
+                bool alt = Input.GetKey(KeyCode.LeftAlt) || Input.GetKey(KeyCode.RightAlt);
 
                 bool mouseInTracker =
                     IsPlayerInventoryOpen() &&
@@ -199,7 +199,7 @@ namespace WelveNor.TownQuests
 
                 // Scrolling needs Alt held anywhere, or the cursor over the tracker while the
                 // inventory is open.
-                if (!leftAlt && !mouseInTracker) return;
+                if (!alt && !mouseInTracker) return;
 
                 float scroll = Input.mouseScrollDelta.y;
                 if (Mathf.Abs(scroll) < 0.01f)
