@@ -176,7 +176,7 @@ namespace WelveNor.TownQuests
             // consecutive slots per region.
             var active = TownQuestManager.GetActiveQuests()
                 .OrderBy(q => q.BoardSlot)
-                .Take(24)
+                .Take(TownQuestManager.MaxActiveTownQuests)
                 .ToList();
 
             var meadowsQuests = active.Where(q => q.BoardSlot >= 0 && q.BoardSlot <= 2).OrderBy(q => q.BoardSlot).ToList();
