@@ -580,12 +580,12 @@ namespace WelveNor.TownQuests
             var canvasRect = _questTrackerCanvasRoot.GetComponent<RectTransform>();
             // This is the panel width after its local scale is applied, used as the right-edge
             // margin.
-            float panelScale = panelRect.rect.width * panelRect.localScale.x;
+            float scaledPanelWidth = panelRect.rect.width * panelRect.localScale.x;
             Vector2 pos = panelRect.anchoredPosition;
 
             // Anchor and pivot are top-left, so x runs from 0 to the canvas width minus the panel
             // width.
-            pos.x = Mathf.Clamp(pos.x, 0f, Mathf.Max(0f, canvasRect.rect.width - panelScale));
+            pos.x = Mathf.Clamp(pos.x, 0f, Mathf.Max(0f, canvasRect.rect.width - scaledPanelWidth));
             // y is measured downward from the top edge and is kept at least 120 units above the
             // bottom. Example: on a 1080-unit canvas, y stays between -960 and 0.
             pos.y = Mathf.Clamp(pos.y, -Mathf.Max(0f, canvasRect.rect.height - 120f), 0f);
