@@ -743,7 +743,7 @@ namespace WelveNor.TownQuests
 
             // IDs compare ignoring case, so "TOWN_MEADOWS_DEER_HUNTER" is rejected even in a free
             // slot.
-            bool slotIsUsed = ActiveQuests.Any(
+            bool slotOrIdTaken = ActiveQuests.Any(
                 q =>
                     q.BoardSlot == quest.BoardSlot
                     || string.Equals(
@@ -753,7 +753,7 @@ namespace WelveNor.TownQuests
                     )
             );
 
-            if (slotIsUsed)
+            if (slotOrIdTaken)
                 return false;
 
             ActiveQuests.Add(quest);
