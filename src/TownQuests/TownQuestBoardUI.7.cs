@@ -160,11 +160,11 @@ namespace WelveNor.TownQuests
 
             private void UpdateQuestTrackerToggle()
             {
-                bool leftAlt = Input.GetKey(KeyCode.LeftAlt) || Input.GetKey(KeyCode.RightAlt);
+                bool alt = Input.GetKey(KeyCode.LeftAlt) || Input.GetKey(KeyCode.RightAlt);
 
                 // Alt plus middle click flips the tracker only while the board is closed. The
                 // choice is stored in PlayerPrefs so it survives restarts.
-                if (leftAlt &&
+                if (alt &&
                     Input.GetMouseButtonDown(2) &&
                     Player.m_localPlayer != null &&
                     !IsOpen)
@@ -184,12 +184,12 @@ namespace WelveNor.TownQuests
                 // quests.
                 if (_questTrackerPanel == null ||
                     !_questTrackerPanel.activeInHierarchy ||
-                    _questTrackerTotalCount <= 3)
+                    _questTrackerTotalCount <= VisibleQuestTrackerCount)
                 {
                     return;
                 }
 
-                bool leftAlt = Input.GetKey(KeyCode.LeftAlt) || Input.GetKey(KeyCode.RightAlt);
+                bool alt = Input.GetKey(KeyCode.LeftAlt) || Input.GetKey(KeyCode.RightAlt);
 
                 bool mouseInTracker =
                     IsPlayerInventoryOpen() &&
@@ -199,7 +199,7 @@ namespace WelveNor.TownQuests
 
                 // Scrolling needs Alt held anywhere, or the cursor over the tracker while the
                 // inventory is open.
-                if (!leftAlt && !mouseInTracker) return;
+                if (!alt && !mouseInTracker) return;
 
                 float scroll = Input.mouseScrollDelta.y;
                 if (Mathf.Abs(scroll) < 0.01f)
@@ -209,7 +209,7 @@ namespace WelveNor.TownQuests
 
                 // Each wheel event moves one entry whatever its size, with wheel down moving
                 // forward. With 5 quests, maxIndex is 2, so the index stays in 0..2.
-                int maxIndex = Mathf.Max(0, _questTrackerTotalCount - 3);
+                int maxIndex = Mathf.Max(0, _questTrackerTotalCount - VisibleQuestTrackerCount);
                 int nextIndex = Mathf.Clamp(_questTrackerScrollIndex + (scroll < 0f ? 1 : -1), 0, maxIndex);
 
                 if (nextIndex != _questTrackerScrollIndex)
