@@ -451,8 +451,8 @@ namespace WelveNor.Registration
 
             // Red Troll Projectile and its destruction effect
 
-            var redtroll_log_yggprefab = PrefabManager.RegisterPrefab("welvenor", "troll_throwfirerock_Projectile_Selririo");
-            var redtroll_log_yggprefab2 = PrefabManager.RegisterPrefab("welvenor", "vfx_troll_rock_destroyedfirerock_Selririo");
+            var fireRockProjectile = PrefabManager.RegisterPrefab("welvenor", "troll_throwfirerock_Projectile_Selririo");
+            var fireRockDestroyedVfx = PrefabManager.RegisterPrefab("welvenor", "vfx_troll_rock_destroyedfirerock_Selririo");
         }
 
         /// <summary>
