@@ -118,9 +118,7 @@ namespace WelveNor.Patches
             if (reverseTrader == null) return false;
             
             string prefabName = Utils.GetPrefabName(obj);
-            bool matches = prefabName == configuredPrefabName;
-            
-            return matches;
+            return prefabName == configuredPrefabName;
         }
         
         public static bool IsSqueeInteractionEnabled()
