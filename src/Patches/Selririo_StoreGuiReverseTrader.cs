@@ -284,7 +284,7 @@ namespace WelveNor.Patches
           // -60 - 20 = -80.
           elementTransform.anchoredPosition = new Vector2(xOffset, (i * -itemSpacing) - xOffset);
 
-          var canAfford = ((Humanoid)Player.m_localPlayer).GetInventory().CountItems(itemDrop.m_itemData.m_shared.m_name, -1, true) >= purchase.m_amount;
+          var canAfford = Player.m_localPlayer.GetInventory().CountItems(itemDrop.m_itemData.m_shared.m_name, -1, true) >= purchase.m_amount;
 
           var icon = element.transform.Find("icon").GetComponent<Image>();
           if (icon == null || itemDrop.m_itemData.m_shared.m_icons == null || itemDrop.m_itemData.m_shared.m_icons.Length == 0)
@@ -403,8 +403,7 @@ namespace WelveNor.Patches
 
       for (var i = 0; i < itemList.Count; i++)
       {
-        var on = i == index;
-        itemList[i].transform.Find("selected").gameObject.SetActive(on);
+        itemList[i].transform.Find("selected").gameObject.SetActive(i == index);
       }
 
       // Centring only happens when requested, and the callers here pass false.
