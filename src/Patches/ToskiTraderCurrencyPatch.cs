@@ -552,8 +552,8 @@ namespace WelveNor.Patches
                 return false;
             }
 
-            ItemDrop.ItemData sharedData = selected.m_prefab.m_itemData;
-            if (sharedData == null)
+            ItemDrop.ItemData itemData = selected.m_prefab.m_itemData;
+            if (itemData == null)
                 return false;
 
             string buyPrefabName = global::Utils.GetPrefabName(selected.m_prefab.gameObject);
@@ -569,8 +569,8 @@ namespace WelveNor.Patches
                 inventory,
                 buyPrefabName,
                 buyAmount,
-                sharedData.m_quality,
-                sharedData.m_variant,
+                itemData.m_quality,
+                itemData.m_variant,
                 0L,
                 "");
 
@@ -605,7 +605,7 @@ namespace WelveNor.Patches
                     Quaternion.identity);
             }
 
-            string itemDisplayName = Localization.instance.Localize(sharedData.m_shared.m_name);
+            string itemDisplayName = Localization.instance.Localize(itemData.m_shared.m_name);
             ShowMessageCompatible(
                 player,
                 MessageHud.MessageType.TopLeft,
