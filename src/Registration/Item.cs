@@ -471,8 +471,8 @@ namespace WelveNor.Registration
             var FX6 = PrefabManager.RegisterPrefab("welvenor", "sfx_gjall_love_Toski_Selririo");
             // The two NPC prefabs are registered alongside the effects because they only need to
             // be spawnable by name, not tamed or given items.
-            var FX7 = PrefabManager.RegisterPrefab("welvenor", "NPC_Squee_Selririo");
-            var FX8 = PrefabManager.RegisterPrefab("welvenor", "NPC_Toski_Selririo");
+            var squeeNpc = PrefabManager.RegisterPrefab("welvenor", "NPC_Squee_Selririo");
+            var toskiNpc = PrefabManager.RegisterPrefab("welvenor", "NPC_Toski_Selririo");
             var FX10 = PrefabManager.RegisterPrefab("welvenor", "demister_ballfirefloat");
             var FX11 = PrefabManager.RegisterPrefab("welvenor", "demister_ballfirefloat0");
             var FX12 = PrefabManager.RegisterPrefab("welvenor", "demister_ballfirefloat1");

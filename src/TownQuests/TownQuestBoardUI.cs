@@ -350,7 +350,7 @@ namespace WelveNor.TownQuests
             // units down.
             panelRect.anchoredPosition = new Vector2(
                 PlayerPrefs.GetFloat(TrackerPositionXKey, 24f),
-                PlayerPrefs.GetFloat(TrackerPositionYKey, -270f));
+                PlayerPrefs.GetFloat(TrackerPositionYKey, -QuestTrackerTop));
             panelRect.sizeDelta = new Vector2(QuestTrackerWidth, 300f);
 
             _questTrackerPanel = panelGo;
